@@ -1,0 +1,55 @@
+namespace Peldaro.Battle
+{
+	/// <summary>
+	/// Battle sound cues; the numbers must stay equal to the matching SoundId members.
+	/// </summary>
+	public enum Cue
+	{
+		SE_0510_CharaLanding = 510,
+		SE_0520_Ready = 520,
+		SE_0530_Start = 530,
+		SE_0540_CountDown = 540,
+		SE_0550_BeatDown = 550,
+		SE_0560_Timeup = 560,
+		SE_0580_Win = 580,
+		SE_0590_Lose = 590,
+		SE_0800_PieceLanding = 800,
+		SE_0810_Fold1 = 810,
+		SE_0820_Fold2 = 820,
+		SE_0830_Erase = 830,
+		SE_0835_Damage = 835,
+		SE_0840_SkillErace = 840,
+		SE_0841_SkillStart = 841,
+		SE_0842_SkillHitMulti = 842,
+		SE_0843_SkillHitSingle = 843,
+		SE_0860_Bomb = 860,
+		SE_0870_Recovery = 870,
+		SE_0880_Change = 880,
+		SE_0890_PieceAppear = 890,
+		SE_0900_Jamming1 = 900,
+		SE_0910_Jamming2 = 910,
+		SE_0920_PiecePowerUp = 920,
+		SE_0930_SkillOK = 930,
+		SE_0940_StandUpTimeStart = 940,
+		SE_0950_StandUp = 950,
+		SE_0960_SizeUp1 = 960,
+		SE_0970_SizeUp2 = 970,
+		SE_0980_SizeUp3 = 980,
+		SE_0990_StandAppear = 990,
+		SE_1000_StandShoot = 1000,
+		SE_1010_StandCharge = 1010,
+		SE_1015_StandUpFinishMotion = 1015,
+		SE_1020_StandUpFinish = 1020,
+		SE_1030_RushTimeStart = 1030,
+		SE_1040_RushLoop = 1040,
+		SE_1050_RushHit = 1050,
+		SE_1060_RushTimeFinish = 1060,
+		SE_1070_LastBonus = 1070,
+		SE_1080_Warning = 1080,
+		BGM_05_Battle = 100005,
+		BGM_06_BattleHurry = 100006,
+		BGM_07_BattleOverKill = 100007,
+		BGM_08_Battle2 = 100008,
+		BGM_09_BattleBoss = 100009
+	}
+}

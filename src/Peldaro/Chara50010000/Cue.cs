@@ -1,0 +1,7 @@
+namespace Peldaro.Chara50010000
+{
+	public enum Cue
+	{
+		SE_Skill = 10000
+	}
+}
