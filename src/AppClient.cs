@@ -8,13 +8,9 @@ using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using UI;
 using Mansion3d;
-using NewDeckC;
 using UnityEngine.Networking;
 using System;
 using UnityEngine.EventSystems;
-using StoryCardEnemy = AppSettings.StoryCardEnemy;
-using CharacterItem = AppSettings.CharacterItem;
-using CharacterRoom = AppSettings.CharacterRoom;
 
 public class AppClient : EngineSingleton<AppClient>
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using JETProprietaryStores;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using nsBattle;
 using System.Collections.Generic;
 
  [System.Serializable]

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using WebApiManager;
+using static WebApiManager;
 
 public class ProductDatabase {
    [System.Serializable]

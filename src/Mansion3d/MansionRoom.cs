@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using WebApiManager = WebApi.WebApiManager;
-using WebApiStatus = WebApi.WebApiStatus;
 
 namespace Mansion3d
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Selnerex.SelnerexCommon.GameData;
 using TMPro;
 
 namespace UI

@@ -135,7 +135,7 @@ namespace UI
             }
             else
             {
-                CharacterTalk loseTalk = characterData.GetCharacterBattleTalk(model.CharaId, GameData.EBattleTalkType.EnemyWin);
+                CharacterTalk loseTalk = characterData.GetCharacterBattleTalk(model.CharaId, EBattleTalkType.EnemyWin);
                 cutinTop.Activate(model.BaseModel, loseTalk, 0, 0, () => IsDone);
 
             }
@@ -154,7 +154,7 @@ namespace UI
             }
             else
             {
-                CharacterTalk loseTalk = characterData.GetCharacterBattleTalk(model.CharaId, GameData.EBattleTalkType.EnemyWin);
+                CharacterTalk loseTalk = characterData.GetCharacterBattleTalk(model.CharaId, EBattleTalkType.EnemyWin);
                 cutinBottom.Activate(model.BaseModel, loseTalk, 0, 0, () => IsDone);
 
             }
@@ -209,7 +209,7 @@ namespace UI
 
         private IEnumerator PlayBGMAfterJingle()
         {
-            SoundId bgm = IsWin ? SoundId.BGM_Win : SoundId.BGM_Lose;
+            SoundId bgm = IsWin ? SoundId.BGM_04_Result : SoundId.BGM_10_ResultLose;
 
             // Matches the length of the result jingle so the looping track starts right after it.
             yield return new WaitForSeconds(3.3f);

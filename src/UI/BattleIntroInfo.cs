@@ -53,7 +53,7 @@ namespace UI
                 SingleRoot.SetActive(true);
                 DoubleRoot.SetActive(false);
 
-                GameData.CharacterTalk intro = characterData.GetCharacterBattleTalk(StageInfo.EnemyData.VisualId1, GameData.EBattleTalkType.EnemyStart);
+                CharacterTalk intro = characterData.GetCharacterBattleTalk(StageInfo.EnemyData.VisualId1, EBattleTalkType.EnemyStart);
                 singleCutin1.Activate(stage.BossPortrait.Model1.BaseModel, intro, 0, animDuration, null);
 
                 StartCoroutine(PlayOutAnim(WarningAnim1, animDuration + 0.2f));
@@ -63,12 +63,12 @@ namespace UI
                 SingleRoot.SetActive(false);
                 DoubleRoot.SetActive(true);
 
-                GameData.CharacterTalk intro1 = characterData.GetCharacterBattleTalk(StageInfo.EnemyData.VisualId1, GameData.EBattleTalkType.EnemyStart);
+                CharacterTalk intro1 = characterData.GetCharacterBattleTalk(StageInfo.EnemyData.VisualId1, EBattleTalkType.EnemyStart);
                 // The two cut-ins use Model1 and Model2 of the boss portrait, which must both
                 // exist for double bosses.
                 doubleCutin1.Activate(stage.BossPortrait.Model1.BaseModel, intro1, 0, animDuration, null);
 
-                GameData.CharacterTalk intro2 = characterData.GetCharacterBattleTalk(StageInfo.EnemyData.VisualId2, GameData.EBattleTalkType.EnemyStart);
+                CharacterTalk intro2 = characterData.GetCharacterBattleTalk(StageInfo.EnemyData.VisualId2, EBattleTalkType.EnemyStart);
                 doubleCutin2.Activate(stage.BossPortrait.Model2.BaseModel, intro2, 0, animDuration, null);
 
                 StartCoroutine(PlayOutAnim(WarningAnim2, animDuration + 0.2f));

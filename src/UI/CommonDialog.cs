@@ -21,6 +21,11 @@ public class DialogInfo {
 		this.buttonText = new string[2];
 		this.buttonHigh = new bool[2];
 	}
+	public enum DialogType { OneButton = 1, TwoButton = 2 }
+	public enum ButtonPattern { OK = 1, OK_CANCEL = 2 }
+	public enum Result { Cancel, OK }
+
+	public DialogInfo( string descText, ButtonPattern pattern ) : this( descText, (int)pattern ) { }
 	public DialogInfo( string descText, int buttonNum ) {
 		this.descText = descText;
 		this.buttonText = new string[buttonNum];

@@ -477,7 +477,7 @@ namespace UI
             SetDisabled(false);
         }
 
-        public void ShowPulse(bool set, float hideDelay, bool showAttack, bool playSound)
+        public void ShowPulse(bool set, float hideDelay = 0f, bool showAttack = false, bool playSound = true)
         {
             IsPulsing = set;
             PieceType.ShowPulse(set);
@@ -574,7 +574,7 @@ namespace UI
 			transform.position = pos;
 		}
 
-		public void SetPanel(PuzzleChara chara, PieceTypeData type, bool resetSize)
+		public void SetPanel(PuzzleChara chara, PieceTypeData type, bool resetSize = false)
 		{
 			SetPanelTimer(0);
 

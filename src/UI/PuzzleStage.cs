@@ -1971,7 +1971,7 @@ namespace UI
 			return false;
 		}
 
-		public List<HexSpace> GetBestShapeList(HexSpace baseSpace, Shape shape, bool assignOrder)
+		public List<HexSpace> GetBestShapeList(HexSpace baseSpace, Shape shape, bool assignOrder = false)
 		{
 			List<HexSpace> retList = new List<HexSpace>();
 			if(baseSpace == null)
@@ -2950,7 +2950,7 @@ namespace UI
 
 		//ゲーム時間がらみを待つときはこちら
 		//フォロー時間物を待つときは以下コルーチンにしないと止まる
-		public IEnumerator WaitForGameTime(float time, PuzzleSkillBase skill)
+		public IEnumerator WaitForGameTime(float time, PuzzleSkillBase skill = null)
 		{
 			while(time > 0f)
 			{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using UI.Dialog;
 
 
 namespace UI {

@@ -231,7 +231,7 @@ namespace UI.Home
             var obj = Instantiate(res.GetAsset<GameObject>(), parent, false);
             var unlockWindow = obj.GetComponent<UnlockWindow>();
             unlockWindow.Setup(unitId, parent);
-            yield return new WaitUntil(() => unlockWindow.Result != DialogResult.None);
+            yield return new WaitUntil(() => unlockWindow.Result != UnlockWindow.WindowResult.PENDING);
 
             // UI更新
             if (currentLevel < unitInfo.variant.MaxLevel)

@@ -327,7 +327,7 @@ namespace UI.Home {
 
             // ダイアログ.
             string desc = ResourceManager.TextDatabase.GetCommonText("ChallenegRewardSuccess");
-            DialogInfo dialogInfo = new DialogInfo(desc, DialogSelectType.OK);
+            DialogInfo dialogInfo = new DialogInfo(desc, DialogInfo.ButtonPattern.OK);
             AppClient.Instance.OpenDialog(dialogInfo, DIALOG_OZ);
 
             // ダイアログが閉じるまで待つ.

@@ -5,7 +5,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using EventSystems = UnityEngine.EventSystems;
 using TMPro;
-using UI.Common;
 
 namespace UI.Home
 {

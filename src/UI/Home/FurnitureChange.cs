@@ -5,9 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MessagePack;
 using TMPro;
-using T = Resource.Text;
 using Mansion3d;
-using Utage;
 
 namespace UI.Home
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using TMPro;
 using UI;
-using UI.Common;
 using UI.Home;
 using UnityEngine;
 using UnityEngine.UI;
@@ -483,7 +482,7 @@ namespace UI.Home
 		/*
 		 * EXP/コイン
 		 */
-		public IEnumerator SetMansionExp(int exp, int coin)
+		public IEnumerator SetMansionExp(int exp, int coin = 0)
 		{
 			yield return setMansionExp(exp, coin);
 		}

@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Cute;
 
 namespace UI.Home {
 	/// <summary>
@@ -72,7 +71,7 @@ namespace UI.Home {
 			// スキルパラメータ.
 			pieceNum[0].text	= unitInfo.SkillParamText1;
 			pieceNum[1].text	= unitInfo.GetSkillDisplayParam1().ToString();
-			if( unitInfo.SkillParamType2 != UnitInfo.SkillParam.None ) {
+			if( unitInfo.SkillParamType2 != ESkillParamType.None ) {
 				pieceNum[2].text	= unitInfo.SkillParamText2;
 				pieceNum[3].text	= unitInfo.GetSkillDisplayParam2().ToString();
 			} else {
@@ -159,7 +158,7 @@ namespace UI.Home {
 					
 					// レベルにより変更
 					pieceNum[1].text	= unitInfo.GetSkillDisplayParam1().ToString();
-					if( unitInfo.SkillParamType2 != UnitInfo.SkillParam.None ) {
+					if( unitInfo.SkillParamType2 != ESkillParamType.None ) {
 						pieceNum[3].text	= unitInfo.GetSkillDisplayParam2().ToString();
 					}
 

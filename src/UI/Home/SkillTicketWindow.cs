@@ -3,7 +3,6 @@ using System.Collections;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Cute;
 
 namespace UI.Home {
 	/// <summary>
@@ -308,7 +307,7 @@ namespace UI.Home {
 			}
 
 			// OKでLvUP演出に移行.
-			if( AppClient.Instance.DialogResult == DialogInfo.Result.OK ) {
+			if( AppClient.Instance.DialogResult == (int)DialogInfo.Result.OK ) {
 				yield return levelup();
 				// The callback receives the number of tickets used only after the level-up
 				// sequence. Cancelling passes 0.

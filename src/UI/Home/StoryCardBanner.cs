@@ -44,7 +44,7 @@ namespace UI.Home {
         /// <summary>
         /// 更新コルーチン取得.
         /// </summary>
-        public IEnumerator CoSetup(StoryCardInfo card, bool withSelectedTag)
+        public IEnumerator CoSetup(StoryCardInfo card, bool withSelectedTag = false)
         {
             yield return setup(card, withSelectedTag);
         }
@@ -64,7 +64,7 @@ namespace UI.Home {
 
             SetLevelTag(false);
 
-            if (card.CardType == StoryCardInfo.StoreCardType.NORMAL) {
+            if (card.CardType == StoryCardType.Permanent) {
                 foreach (var tag in durationTag ) {
                     tag.SetActive(false);
                 }

@@ -1,4 +1,3 @@
-using DB;
 using System;
 using System.Collections;
 using System.Collections.Generic;

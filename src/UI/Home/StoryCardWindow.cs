@@ -130,7 +130,7 @@ namespace UI.Home
 				break;
 			case 1:
 				if (!storyCard [cardPageId].IsPlayable) {
-					sfx = (int)SoundId.SE_0040_NG;
+					sfx = (int)SoundId.SE_0040_Buzzer;
 				} else {
 					if (!IsMissionClear) {
 						var oldCard = cardPageId;
@@ -268,7 +268,7 @@ namespace UI.Home
 				var card = groupCards [j];
 				// A close during building leaves storyCard with empty slots and no flick control.
 				if (isClosing) break;
-				var obj = Instantiate (res.GetAsset<GameObject> (), cardParent, instantiateInWorldSpace: false);
+				var obj = Instantiate (res.GetAsset<GameObject> (), cardParent, false);
 				storyCard [j] = obj.GetComponent<StoryCardCard> ();
 				yield return storyCard [j].Setup (j, card, n);
 				if (j == cardPageId) {

@@ -183,7 +183,7 @@ namespace UI.Home
 		/// <summary>
 		/// Does nothing while the guest button object is inactive. Passing 0 clears the icon.
 		/// </summary>
-		public void ActivateGuestButton(ulong unit_id)
+		public void ActivateGuestButton(ulong unit_id = 0)
 		{
 			if (guest.gameObject.activeSelf)
 			{

@@ -1,0 +1,23 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UI;
+using UI.Home;
+using Mansion3d;
+
+public enum EPieceEffectType
+{
+	ScoreBoost,
+	Durable,
+	DeleteTimer,
+	ChangeTimer,
+	MatchNum,
+	ShapeBomb,
+	PieceReturn,
+	BubbleBomb,
+}

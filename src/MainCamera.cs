@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UI;
+using UI.Home;
+using Mansion3d;
+
+public partial class MainCamera : MonoBehaviour
+{
+	public void SetActiveCamera(bool enable) { throw new System.NotImplementedException(); }
+	public Camera Camera { get; set; }
+}

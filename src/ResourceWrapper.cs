@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UI;
+using UI.Home;
+using Mansion3d;
+
+public partial class ResourceWrapper
+{
+	public ResourceWrapper(AssetBundleRequest request) { }
+	public ResourceWrapper(ResourceRequest request) { }
+	public T GetAsset<T>() { throw new System.NotImplementedException(); }
+	public bool IsDone { get; set; }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UI;
+using UI.Home;
+using Mansion3d;
+
+public partial class StageInfo
+{
+	public ulong BossHP { get; set; }
+	public EnemyData EnemyData { get; set; }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UI;
+using UI.Home;
+using Mansion3d;
+
+public partial class Tag
+{
+	public static string MainCamera { get; set; }
+	public static string SceneRoot { get; set; }
+	public static string UiCamera { get; set; }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UI;
+using UI.Home;
+using Mansion3d;
+
+namespace UI.Home
+{
+	public partial class Other : UI.Home.PageBase
+	{
+		public static string PaymentServicesActURL { get; set; }
+		public static string SpecifiedCommercialTransactionsActURL { get; set; }
+	}
+}

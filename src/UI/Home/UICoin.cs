@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UI;
+using UI.Home;
+using Mansion3d;
+
+namespace UI.Home
+{
+	public partial class UICoin : MonoBehaviour
+	{
+		public void SetDirect(int val) { throw new System.NotImplementedException(); }
+	}
+}
