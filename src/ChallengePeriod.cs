@@ -1,15 +1,6 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Master challenge_period: how often a challenge renews.
+/// </summary>
 public enum ChallengePeriod
 {
 	Permanent,

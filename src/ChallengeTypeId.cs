@@ -1,15 +1,22 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Master challenge_type: the statistic a challenge counts, numbered as MissionTypeId.
+/// </summary>
 public enum ChallengeTypeId
 {
+	None,
+	PlayCount,
+	PlayCountChar,
+	PlayCountAttr,
+	Score,
+	ScoreChar,
+	ScoreAttr,
+	DeleteBlock,
+	DeleteChar,
+	DeleteAttr,
+	DeleteBomb,
+	UseSkillCount,
+	FeverCount,
+	CreateBlock,
+	RushTime,
+	Combo,
 }

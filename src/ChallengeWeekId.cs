@@ -1,15 +1,13 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Master day_of_week of a weekly challenge, numbered as System.DayOfWeek.
+/// </summary>
 public enum ChallengeWeekId
 {
+	Sunday,
+	Monday,
+	Tuesday,
+	Wednesday,
+	Thursday,
+	Friday,
+	Saturday,
 }

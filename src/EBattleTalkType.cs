@@ -1,18 +1,10 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Category of a line in the character battle talk table; the table stores the number.
+/// </summary>
 public enum EBattleTalkType
 {
 	Skill,
-	EnemyWin,
+	Win,
 	EnemyStart,
+	EnemyWin,
 }

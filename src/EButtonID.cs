@@ -1,17 +1,9 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// What a ButtonBase does; None (the default) for buttons that are not handled by id.
+/// </summary>
 public enum EButtonID
 {
+	None,
 	Common_Back,
 	Common_Window_No,
 	Common_Window_Cancel,

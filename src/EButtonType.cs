@@ -1,17 +1,10 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Plain buttons (the default) or select buttons of a SelectButtonGroup: Toggle deselects when
+/// pressed again, Keep stays selected.
+/// </summary>
 public enum EButtonType
 {
+	Button_Type_Normal,
 	Button_Type_Select_Toggle,
 	Button_Type_Select_Keep,
 }

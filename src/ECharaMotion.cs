@@ -1,18 +1,9 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Motion of a character model; talk tables store the number, and 0 is the idle motion.
+/// </summary>
 public enum ECharaMotion
 {
-	BattleWait,
 	Wait,
+	BattleWait,
 	Atk,
 }

@@ -1,15 +1,6 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// An enemy's attack in its pattern; Skill1 to Skill3 play the enemy's skills 0 to 2.
+/// </summary>
 public enum EEnemyAttackType
 {
 	None,

@@ -1,15 +1,9 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Category of a line in the enemy battle talk table: the index of the enemy skill that speaks it.
+/// </summary>
 public enum EEnemyBattleTalkType
 {
+	Skill1,
+	Skill2,
+	Skill3,
 }

@@ -1,16 +1,10 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Enemy difficulty; Easy to Hard share their numbers with StoryCardMode, and Special marks a boss.
+/// </summary>
 public enum EEnemyDifficulty
 {
+	Easy,
+	Normal,
+	Hard,
 	Special,
 }

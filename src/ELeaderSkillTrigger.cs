@@ -1,15 +1,16 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// When a leader skill acts, one value per LeaderSkill trigger; the master data stores the number.
+/// </summary>
 public enum ELeaderSkillTrigger
 {
+	None,
+	BattleStart,
+	EveryFrame,
+	OnMatch,
+	OnAllMatch,
+	OnPieceDrop,
+	OnAttackNormal,
+	OnAttackSkill,
+	OnEnemyAttack,
+	OnEnemySkill,
 }

@@ -1,15 +1,13 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// What a leader skill gives (LeaderSkill acts on each); the master data stores the number.
+/// </summary>
 public enum ELeaderSkillType
 {
+	None,
+	ScoreBonus,
+	CoinBonus,
+	ShopPointBonus,
+	AddTime,
+	SkillGauge,
+	PieceChange,
 }

@@ -1,15 +1,6 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Colour of a unit and of its pieces; Fire to Black is the range of the standard colours.
+/// </summary>
 public enum EPanelColor
 {
 	None,
@@ -22,5 +13,5 @@ public enum EPanelColor
 	Pink,
 	White,
 	Black,
-	Fire,
+	Fire = Red,
 }

@@ -1,17 +1,9 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Effect of a piece type (constant, on match, on tap); None (0) is a piece without that effect.
+/// </summary>
 public enum EPieceEffectType
 {
+	None,
 	ScoreBoost,
 	Durable,
 	DeleteTimer,

@@ -1,15 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Where a skill acts on the board; the numbers match ESkillRangeIcon up to All.
+/// </summary>
 public enum ESkillRangeType
 {
+	None,
+	Shape,
+	Self,
+	Random,
+	All,
 }

@@ -1,15 +1,10 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Which pieces a skill takes; Color and PieceType read SkillSet.SkillTargetPieceType.
+/// </summary>
 public enum ESkillTargetType
 {
+	None,
+	Self,
+	Color,
+	PieceType,
 }

@@ -1,15 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// What a skill does to its pieces; the numbers match ESkillTypeIcon.
+/// </summary>
 public enum ESkillType
 {
+	None,
+	Erase,
+	Change,
+	Buff,
+	Other,
 }

@@ -1,26 +1,21 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class PrizeInfo
+/// <summary>
+/// One prize of a draw: a lottery entry or a box entry with its remaining count. rate, order and
+/// boxget are worked out by the detail window.
+/// </summary>
+[Serializable]
+public class PrizeInfo
 {
-	public PrizeInfo() { }
-	public bool boxget { get; set; }
-	public PrizeGroup Group { get; set; }
-	public int Id { get; set; }
-	public int Num { get; set; }
-	public float rate { get; set; }
-	public int Remain { get; set; }
-	public ulong UnitId { get; set; }
-	public ulong order { get; set; }
-	public int BoxId { get; set; }
-	public bool PickupFlag { get; set; }
+	public int Id;				// gasha_id
+	public PrizeGroup Group;	// gasha_category_id
+	public ulong UnitId;
+	public int BoxId;			// gasha_box_id, box entries only
+	public int Num;
+	public int Remain;
+	public bool PickupFlag;
+
+	public float rate;
+	public ulong order;
+	public bool boxget;
 }

@@ -1,17 +1,8 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
-public partial class StageInfo
+/// <summary>
+/// The enemy of a battle and its HP at the chosen level (CharacterDatabase.GetEnemyHP).
+/// </summary>
+public class StageInfo
 {
-	public ulong BossHP { get; set; }
 	public EnemyData EnemyData { get; set; }
+	public ulong BossHP { get; set; }
 }
