@@ -82,6 +82,8 @@ namespace UI.Home {
             }
             // レスポンス.
             WebApiManager.ApiChallengeList.Response responseChallengeList = webApi.ResponseData;
+            ResourceManager.ChallengeDatabase.SetupChallenge(responseChallengeList.m_challenge);
+            ResourceManager.ChallengeDatabase.SetupEvent(responseChallengeList.m_challenge_event);
             // 初期化.
             banners = new ChallengeBanner[3][];
             // チャレンジセットアップ.

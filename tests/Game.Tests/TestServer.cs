@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// Starts the game server stand-in for a test and points the game at it.
+static class TestServer
+{
+	static GameServer.Server current;
+
+	// Resets the engine and the client's state, gives a fresh persistent folder and a fresh server with the stored data.
+	public static GameServer.Server Start()
+	{
+		current?.Stop();
+		Host.Reset();
+		WebApiManager.Logout();
+		Application.persistentDataPath = Directory.CreateTempSubdirectory("game-test-").FullName;
+		current = new GameServer.Server(Path.Combine(AppContext.BaseDirectory, "GameServer", "data"));
+		WebApiManager.BaseURL = "http://127.0.0.1:" + current.Start() + "/";
+		return current;
+	}
+
+	// Runs the frame loop until the request is answered.
+	public static T Run<T>(T api) where T : WebApiManager.ApiBase
+	{
+		Host.RunUntil(() => api.IsDone);
+		return api;
+	}
+}
