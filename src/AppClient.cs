@@ -619,9 +619,9 @@ public class AppClient : EngineSingleton<AppClient>
 		// only after the fade has reached Black and isFade is cleared.
 		if ( isFade == true )
 		{
-			// A FadeIn state is turned into a FadeOut to black over 1 second. Reaching Black ends
-			// the wait, and the pending restart or quit runs on a later frame.
-			if ( UIManager.FadeController.CurrentState == FadeController.EState.FadeIn ) { UIManager.FadeController.StartState( FadeController.EState.FadeOut, true, 1.0f ); }
+			// A visible screen (None) or a FadeIn is turned into a FadeOut to black over 1 second.
+			// Reaching Black ends the wait, and the pending restart or quit runs on a later frame.
+			if ( UIManager.FadeController.CurrentState == FadeController.EState.FadeIn || UIManager.FadeController.CurrentState == FadeController.EState.None ) { UIManager.FadeController.StartState( FadeController.EState.FadeOut, true, 1.0f ); }
 			else if ( UIManager.FadeController.CurrentState == FadeController.EState.Black ) { isFade = false; }
 		}
 		else if ( isBack == true )

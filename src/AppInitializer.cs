@@ -1,16 +1,15 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
-public partial class AppInitializer
+/// <summary>
+///     アプリケーション初期化: creates the managers the game runs on, once the engine has its
+///     cameras.
+/// </summary>
+public static class AppInitializer
 {
-	public static void Initialize() { throw new System.NotImplementedException(); }
+    public static void Initialize()
+    {
+        EngineSingleton<ScreenManager>.CreateInstance();
+        EngineSingleton<UIManager>.CreateInstance();
+        EngineSingleton<CriAudioManager>.CreateInstance();
+        EngineSingleton<ResourceManager>.CreateInstance();
+        EngineSingleton<AppClient>.CreateInstance();
+    }
 }

@@ -1,15 +1,8 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class CanvasResizer : MonoBehaviour
+/// <summary>
+///     キャンバスリサイザー (marks a canvas that follows the screen size)
+/// </summary>
+public class CanvasResizer : MonoBehaviour
 {
 }

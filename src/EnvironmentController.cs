@@ -1,15 +1,8 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class EnvironmentController : MonoBehaviour
+/// <summary>
+///     環境設定 (the scene's environment object, looked up by Engine)
+/// </summary>
+public class EnvironmentController : MonoBehaviour
 {
 }

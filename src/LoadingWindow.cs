@@ -1,16 +1,9 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class LoadingWindow : MonoBehaviour
+/// <summary>
+///     ローディング表示: shown by the fade controller while the screen is black for loading.
+/// </summary>
+public class LoadingWindow : MonoBehaviour
 {
-	public bool IsActive { get; set; }
+    public bool IsActive { get { return gameObject.activeSelf; } }
 }

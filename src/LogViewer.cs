@@ -1,15 +1,8 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class LogViewer : MonoBehaviour
+/// <summary>
+///     ログ表示 (debug log overlay component)
+/// </summary>
+public class LogViewer : MonoBehaviour
 {
 }

@@ -1,17 +1,23 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class MainCamera : MonoBehaviour
+/// <summary>
+///     メインカメラ (the object tagged Tag.MainCamera)
+/// </summary>
+public class MainCamera : MonoBehaviour
 {
-	public void SetActiveCamera(bool enable) { throw new System.NotImplementedException(); }
-	public Camera Camera { get; set; }
+    Camera cam;
+
+    public Camera Camera
+    {
+        get
+        {
+            if (cam == null) { cam = GetComponent<Camera>(); }
+            return cam;
+        }
+    }
+
+    public void SetActiveCamera(bool enable)
+    {
+        Camera.enabled = enable;
+    }
 }

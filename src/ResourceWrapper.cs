@@ -1,19 +1,24 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class ResourceWrapper
+/// <summary>
+/// One waiting handle for an asset loaded from a bundle or from Resources.
+/// </summary>
+public class ResourceWrapper
 {
-	public ResourceWrapper(AssetBundleRequest request) { }
-	public ResourceWrapper(ResourceRequest request) { }
-	public T GetAsset<T>() { throw new System.NotImplementedException(); }
-	public bool IsDone { get; set; }
+	private AssetBundleRequest bundleRequest;
+	private ResourceRequest resourceRequest;
+
+	public ResourceWrapper(AssetBundleRequest request) {
+		bundleRequest = request;
+	}
+
+	public ResourceWrapper(ResourceRequest request) {
+		resourceRequest = request;
+	}
+
+	public bool IsDone { get { return (bundleRequest != null) ? bundleRequest.isDone : resourceRequest.isDone; } }
+
+	public T GetAsset<T>() where T : UnityEngine.Object {
+		return ((bundleRequest != null) ? bundleRequest.asset : resourceRequest.asset) as T;
+	}
 }

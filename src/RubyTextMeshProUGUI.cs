@@ -1,15 +1,6 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
-public partial class RubyTextMeshProUGUI : TMPro.TextMeshProUGUI
+/// <summary>
+/// Text with ruby (reading) markup, e.g. a character's name over its reading.
+/// </summary>
+public class RubyTextMeshProUGUI : TMPro.TextMeshProUGUI
 {
 }

@@ -1,22 +1,41 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class SaveData
+/// <summary>
+/// Access data kept apart from the settings. Load reads it from the persistent data path, and a
+/// device without it gets a new UUID.
+/// </summary>
+public static class SaveData
 {
-	public static void Delete() { throw new System.NotImplementedException(); }
-	public static void Load() { throw new System.NotImplementedException(); }
-	public static SaveData.AccessData Access { get; set; }
-	public partial class AccessData
+	const string file = "SaveData.json";
+
+	public static AccessData Access { get; private set; }
+
+	static string FilePath { get { return Application.persistentDataPath + "/" + file; } }
+
+	public static void Load()
 	{
-		public string UUID { get; set; }
+		Access = null;
+		if( File.Exists( FilePath ) ){
+			Access = JsonUtility.FromJson<AccessData>( File.ReadAllText( FilePath ) );
+		}
+		if( Access == null || string.IsNullOrEmpty( Access.UUID ) ){
+			Access = new AccessData(){ UUID = Guid.NewGuid().ToString() };
+		}
+	}
+
+	public static void Delete()
+	{
+		if( File.Exists( FilePath ) ){
+			File.Delete( FilePath );
+		}
+		Access = null;
+	}
+
+	[Serializable]
+	public class AccessData
+	{
+		public string UUID;
 	}
 }

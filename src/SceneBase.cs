@@ -1,21 +1,39 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
+using UnityEngine.SceneManagement;
 
-public partial class SceneBase : EngineBehaviour
+/// <summary>
+///     シーンの基底: Awake brings the engine up; Start waits until the engine has found its
+///     cameras, sets this scene up in it and then runs PostInit.
+/// </summary>
+public class SceneBase : EngineBehaviour
 {
-	public StateMachine stateMachine;
-	public string SceneName { get; set; }
-	protected virtual void Awake() { throw new System.NotImplementedException(); }
-	protected virtual IEnumerator Start() { throw new System.NotImplementedException(); }
-	protected virtual void PostInit() { throw new System.NotImplementedException(); }
-	public void LoadLevel(string sceneName) { throw new System.NotImplementedException(); }
+    public StateMachine stateMachine;
+
+    public string SceneName { get; private set; }
+
+    protected virtual void Awake()
+    {
+        Engine.Setup();
+        SceneName = SceneManager.GetActiveScene().name;
+    }
+
+    protected virtual IEnumerator Start()
+    {
+        yield return new WaitUntil(() => Engine.HasSetup);
+        Engine.SetupScene();
+        Engine.SetSceneBase(this);
+        PostInit();
+        ResourceManager.EndSceneTimer();
+    }
+
+    protected virtual void PostInit()
+    {
+    }
+
+    public void LoadLevel(string sceneName)
+    {
+        ResourceManager.StartSceneTimer();
+        SceneManager.LoadScene(sceneName);
+    }
 }

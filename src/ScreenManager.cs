@@ -1,18 +1,27 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class ScreenManager : EngineSingleton<ScreenManager>
+/// <summary>
+///     スクリーン管理: the virtual game size for the current screen, from EngineConfig.
+/// </summary>
+public class ScreenManager : EngineSingleton<ScreenManager>
 {
-	public static bool IsOver_16_9() { throw new System.NotImplementedException(); }
-	public float BaseGameHeight { get; set; }
-	public float VirtualGameHeight { get; set; }
+    /// <summary>Screens taller than 16:9 (portrait), e.g. 19.5:9.</summary>
+    public static bool IsOver_16_9()
+    {
+        return Screen.width > 0 && (float)Screen.height / Screen.width > 16f / 9f;
+    }
+
+    /// <summary>The design height the layouts are made for.</summary>
+    public float BaseGameHeight { get { return EngineConfig.VirtualGameHeight; } }
+
+    /// <summary>The design height stretched to the screen aspect, within EngineConfig's bounds.</summary>
+    public float VirtualGameHeight
+    {
+        get
+        {
+            if (EngineConfig.IsFixedHeight || Screen.width <= 0) { return EngineConfig.VirtualGameHeight; }
+            float height = EngineConfig.VirtualGameWidth * Screen.height / Screen.width;
+            return Mathf.Clamp(height, EngineConfig.VirtualGameMinHeight, EngineConfig.VirtualGameMaxHeight);
+        }
+    }
 }

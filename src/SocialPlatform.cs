@@ -1,28 +1,61 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
+using GooglePlayGames;
 
-public partial class SocialPlatform
+/// <summary>
+/// Platform sign-in and achievements. The game is built for Android, so the platform is Google Play
+/// Games. Whether to sign in on start is kept in the options (AutoSignIn).
+/// </summary>
+public static class SocialPlatform
 {
-	public static void AutoSignIn() { throw new System.NotImplementedException(); }
-	public static bool IsAutoSignIn { get; set; }
-	public static bool IsBusy { get; set; }
-	public static bool IsEnable { get; set; }
-	public static bool IsGameCenter { get; set; }
-	public static bool IsGooglePlay { get; set; }
-	public static bool IsSignedIn { get; set; }
-	public static void SignIn() { throw new System.NotImplementedException(); }
-	public static SocialPlatform.AchievementApi Achievement { get; set; }
-	public partial class AchievementApi
-	{
-		public void ShowUI() { throw new System.NotImplementedException(); }
-	}
+    static PlayGamesPlatform Platform { get { return PlayGamesPlatform.Activate(); } }
+
+    public static bool IsGooglePlay { get { return true; } }
+    public static bool IsGameCenter { get { return false; } }
+    public static bool IsEnable { get { return IsGooglePlay || IsGameCenter; } }
+
+    /// <summary>A sign-in is running.</summary>
+    public static bool IsBusy { get; private set; }
+
+    public static bool IsSignedIn { get { return Platform.IsAuthenticated(); } }
+
+    public static bool IsAutoSignIn
+    {
+        get { return AppClient.AppOptions.AutoSignIn; }
+        set
+        {
+            AppClient.AppOptions.AutoSignIn = value;
+            AppClient.SaveOptions();
+        }
+    }
+
+    public static AchievementApi Achievement { get; } = new AchievementApi();
+
+    /// <summary>Signs in silently when the player chose to stay signed in.</summary>
+    public static void AutoSignIn()
+    {
+        if (IsAutoSignIn && !IsSignedIn) { authenticate(true); }
+    }
+
+    public static void SignIn()
+    {
+        authenticate(false);
+    }
+
+    static void authenticate(bool silent)
+    {
+        if (IsBusy) { return; }
+        IsBusy = true;
+        Platform.Authenticate(success =>
+        {
+            IsBusy = false;
+            if (success) { IsAutoSignIn = true; }
+        }, silent);
+    }
+
+    public class AchievementApi
+    {
+        public void ShowUI()
+        {
+            Platform.ShowAchievementsUI();
+        }
+    }
 }

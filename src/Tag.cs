@@ -1,18 +1,9 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
-public partial class Tag
+/// <summary>
+/// タグ名
+/// </summary>
+public static class Tag
 {
-	public static string MainCamera { get; set; }
-	public static string SceneRoot { get; set; }
-	public static string UiCamera { get; set; }
+    public const string MainCamera = "MainCamera";
+    public const string UiCamera = "UiCamera";
+    public const string SceneRoot = "SceneRoot";
 }

@@ -1,22 +1,39 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class UIManager : EngineSingleton<UIManager>
+/// <summary>
+///     UI管理: the UI roots and prefabs set in the inspector, and the fade and loading window
+///     below this object (made here when the object has none).
+/// </summary>
+public class UIManager : EngineSingleton<UIManager>
 {
-	public GameObject commonDialogPrefab { get; set; }
-	public GameObject rubyTextPrefab { get; set; }
-	public static FadeController FadeController { get; set; }
-	public static LoadingWindow LoadingWindow { get; set; }
-	public GameObject PersistantUI { get; set; }
-	public GameObject SceneUI { get; set; }
-	public GameObject SystemUIRoot { get; set; }
+    public GameObject commonDialogPrefab;
+    public GameObject rubyTextPrefab;
+    public GameObject SystemUIRoot;
+    public GameObject SceneUI;
+    public GameObject PersistantUI;
+
+    UI.FadeController fadeController;
+    LoadingWindow loadingWindow;
+
+    public static UI.FadeController FadeController { get { return Instance.fadeController; } }
+    public static LoadingWindow LoadingWindow { get { return Instance.loadingWindow; } }
+
+    void Awake()
+    {
+        fadeController = GetComponentInChildren<UI.FadeController>(true);
+        if (fadeController == null) { fadeController = createChild<UI.FadeController>("Fade"); }
+        loadingWindow = GetComponentInChildren<LoadingWindow>(true);
+        if (loadingWindow == null)
+        {
+            loadingWindow = createChild<LoadingWindow>("Loading");
+            loadingWindow.gameObject.SetActive(false);
+        }
+    }
+
+    T createChild<T>(string name) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(transform, false);
+        return go.AddComponent<T>();
+    }
 }

@@ -1,19 +1,32 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
+using System.Diagnostics;
 
-public static partial class Utils
+/// <summary>
+///     汎用関数
+/// </summary>
+public static class Utils
 {
-	public static void CheckCoroutineReturnTiming() { throw new System.NotImplementedException(); }
-	public static void CheckCoroutineReturnTimingSetup() { throw new System.NotImplementedException(); }
-	public static int EnumLength<T>() { throw new System.NotImplementedException(); }
-	public static int SafeLength<T>(this T[] array) { throw new System.NotImplementedException(); }
+    static Stopwatch setupTimer = new Stopwatch();
+
+    /// <summary>Starts timing a setup coroutine.</summary>
+    public static void CheckCoroutineReturnTimingSetup()
+    {
+        setupTimer.Restart();
+    }
+
+    /// <summary>Logs how long the setup coroutine took to return.</summary>
+    public static void CheckCoroutineReturnTiming()
+    {
+        UnityEngine.Debug.Log("Setup returned after " + setupTimer.Elapsed.TotalSeconds.ToString("0.000") + "s");
+    }
+
+    public static int EnumLength<T>()
+    {
+        return Enum.GetValues(typeof(T)).Length;
+    }
+
+    public static int SafeLength<T>(this T[] array)
+    {
+        return array == null ? 0 : array.Length;
+    }
 }

@@ -1,16 +1,20 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
 using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class SelectButtonGroup : MonoBehaviour
+/// <summary>
+/// Keeps one select button of the group selected: a newly selected button deselects the others.
+/// </summary>
+public class SelectButtonGroup : MonoBehaviour
 {
-	public void UpdateSelected(ButtonBase selected, bool soundOn = true) { throw new System.NotImplementedException(); }
+	public void UpdateSelected( ButtonBase selected, bool soundOn = true )
+	{
+		foreach( ButtonBase b in GetComponentsInChildren<ButtonBase>( true ) ) {
+			if( b != selected && b.IsSelected && b.GetSelectButtonGroup() == this ) {
+				b.SetSelected( false );
+			}
+		}
+		if( selected != null && soundOn ) {
+			EngineSingleton<CriAudioManager>.Instance.PlaySound( SoundId.SE_0070_Toggle, false );
+		}
+	}
 }

@@ -1,20 +1,23 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class SortingLayerSetter : MonoBehaviour
+/// <summary>
+/// Puts every renderer under this object on one of the UI sorting layers.
+/// </summary>
+public class SortingLayerSetter : MonoBehaviour
 {
-	public void SetSortingLayer(SortingLayerSetter.ESortingLayer uiFx) { throw new System.NotImplementedException(); }
 	public enum ESortingLayer
 	{
 		UiFx,
+	}
+
+	// Indexed by ESortingLayer.
+	static readonly int[] layerIds = { SortingLayerID.UiFx };
+
+	public void SetSortingLayer( ESortingLayer layer )
+	{
+		int id = layerIds[ (int)layer ];
+		foreach( Renderer r in GetComponentsInChildren<Renderer>( true ) ) {
+			r.sortingLayerID = id;
+		}
 	}
 }

@@ -1,18 +1,46 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class WebView : MonoBehaviour
+/// <summary>
+/// A web page over the window, shown by UniWebView. The close action runs when the page asks to
+/// close (e.g. the device back key inside it).
+/// </summary>
+public class WebView : MonoBehaviour
 {
-	public void Close() { throw new System.NotImplementedException(); }
-	public void Open(string url, Action closeAction) { throw new System.NotImplementedException(); }
-	public void SetHeaderField(string arg0, string arg1) { throw new System.NotImplementedException(); }
+	UniWebView view;
+	Action closeAction;
+
+	UniWebView View
+	{
+		get {
+			if( view == null ) {
+				view = gameObject.AddComponent<UniWebView>();
+				view.OnShouldClose += ( v ) => {
+					if( closeAction != null ) { closeAction(); }
+					return false;
+				};
+			}
+			return view;
+		}
+	}
+
+	public void SetHeaderField( string key, string value )
+	{
+		View.SetHeaderField( key, value );
+	}
+
+	public void Open( string url, Action closeAction )
+	{
+		this.closeAction = closeAction;
+		View.Load( url );
+		View.Show();
+	}
+
+	public void Close()
+	{
+		if( view != null ) {
+			Destroy( view );
+			view = null;
+		}
+	}
 }

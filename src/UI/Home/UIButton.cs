@@ -1,17 +1,15 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class UIButton : MonoBehaviour
+/// <summary>
+/// A footer or window button: its Button's click event, and enabling without hiding it.
+/// </summary>
+public class UIButton : MonoBehaviour
 {
-	public void SetEnabled(bool enable) { throw new System.NotImplementedException(); }
-	public Button.ButtonClickedEvent onClick { get; set; }
+	public Button.ButtonClickedEvent onClick { get { return GetComponent<Button>().onClick; } }
+
+	public void SetEnabled(bool enable)
+	{
+		GetComponent<Button>().interactable = enable;
+	}
 }
