@@ -566,6 +566,7 @@ public partial class WebApiManager
 		} );
 	}
 
+	[Serializable]
 	public class ApiTutorialGashaList : ApiBase<ApiTutorialGashaList.Response>
 	{
 		[Serializable]
@@ -574,6 +575,33 @@ public partial class WebApiManager
 			public M_Gasha[] m_gasha;
 			public M_GashaBox[] m_gasha_box;
 		}
+	}
+
+	public static ApiTutorialGashaList StartApiTutorialGashaList()
+	{
+		return start( new ApiTutorialGashaList() );
+	}
+
+	// gasha_kind is a GachaKind; the answer carries the player's rows after the draw.
+	[Serializable]
+	public class ApiGasha : ApiBase<ApiGasha.Response>
+	{
+		public int gasha_id;
+		public int gasha_kind;
+		public int ticket_id;
+
+		[Serializable]
+		public class Response
+		{
+			public UnitGetInfo[] unit_get_info;
+			public U_Gasha[] u_gasha;
+			public U_GashaBox[] u_gasha_box;
+		}
+	}
+
+	public static ApiGasha StartApiGasha( int gasha_id, int gasha_kind, int ticket_id )
+	{
+		return start( new ApiGasha { gasha_id = gasha_id, gasha_kind = gasha_kind, ticket_id = ticket_id } );
 	}
 
 	#endregion
@@ -606,7 +634,10 @@ public partial class WebApiManager
 
 	public static ApiBase StartApiShopVerify( string product_key, PurchasingManager.Receipt receipt )
 	{
-		return start( new ApiShopVerify { product_key = product_key, receipt = receipt } );
+		return start( new ApiShopVerify { product_key = product_key, receipt = receipt }, api =>
+		{
+			if ( receipt != null ) { PurchasingManager.Verified( receipt ); }
+		} );
 	}
 
 	#endregion
@@ -775,6 +806,8 @@ public partial class WebApiManager
 
 	public enum TwitterLink
 	{
+		Login,
+		Del,
 		Transfer,
 	}
 

@@ -128,6 +128,8 @@ public partial class WebApiManager
 	[Serializable]
 	public class UnitGetInfo
 	{
+		public ulong unit_id;
+		public bool is_new;
 		public int before_skill_level;
 		public int before_skill_exp;
 		public int after_skill_level;
