@@ -1,20 +1,24 @@
-using System;
-using System.Collections;
+// Stand-in for the Adjust attribution SDK: it accepts events and keeps the ones tracked.
 using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
 
 namespace com.adjust.sdk
 {
-	public partial class Adjust
+	public class Adjust
 	{
-		public static void trackEvent(AdjustEvent adjustEvent) { throw new System.NotImplementedException(); }
+		public static readonly List<AdjustEvent> Tracked = new List<AdjustEvent>();
+
+		public static void trackEvent(AdjustEvent adjustEvent) { Tracked.Add(adjustEvent); }
 	}
-	public partial class AdjustEvent
+
+	public class AdjustEvent
 	{
-		public AdjustEvent(string eventToken) { }
-		public void addCallbackParameter(string key, string value) { throw new System.NotImplementedException(); }
-		public void setRevenue(double amount, string currency) { throw new System.NotImplementedException(); }
+		public readonly string EventToken;
+		public readonly Dictionary<string, string> CallbackParameters = new Dictionary<string, string>();
+		public double Revenue;
+		public string Currency;
+
+		public AdjustEvent(string eventToken) { EventToken = eventToken; }
+		public void addCallbackParameter(string key, string value) { CallbackParameters[key] = value; }
+		public void setRevenue(double amount, string currency) { Revenue = amount; Currency = currency; }
 	}
 }

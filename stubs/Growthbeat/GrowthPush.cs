@@ -1,17 +1,17 @@
-using System;
-using System.Collections;
+// Stand-in for the Growth Push SDK: it accepts calls; no device token is ever issued.
 using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
 
 public class GrowthPush
 {
-	public static GrowthPush GetInstance() { throw new System.NotImplementedException(); }
-	public void Initialize(string applicationId, string credentialId, GrowthPush.Environment environment) { throw new System.NotImplementedException(); }
-	public void RequestDeviceToken(string senderId) { throw new System.NotImplementedException(); }
-	public string GetDeviceToken() { throw new System.NotImplementedException(); }
-	public void TrackEvent(string name) { throw new System.NotImplementedException(); }
+	static readonly GrowthPush instance = new GrowthPush();
+	public readonly List<string> TrackedEvents = new List<string>();
+
+	public static GrowthPush GetInstance() { return instance; }
+	public void Initialize(string applicationId, string credentialId, GrowthPush.Environment environment) { }
+	public void RequestDeviceToken(string senderId) { }
+	public string GetDeviceToken() { return null; }
+	public void TrackEvent(string name) { TrackedEvents.Add(name); }
+
 	public enum Environment
 	{
 		Production,

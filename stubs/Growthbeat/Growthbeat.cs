@@ -1,12 +1,8 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-
+// Stand-in for the Growthbeat SDK: it accepts calls.
 public class Growthbeat
 {
-	public static Growthbeat GetInstance() { throw new System.NotImplementedException(); }
-	public void SetLoggerSilent(bool silent) { throw new System.NotImplementedException(); }
+	static readonly Growthbeat instance = new Growthbeat();
+
+	public static Growthbeat GetInstance() { return instance; }
+	public void SetLoggerSilent(bool silent) { }
 }

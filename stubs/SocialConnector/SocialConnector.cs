@@ -1,14 +1,15 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-
+// Stand-in for the SocialConnector plugin (the native share sheet): it keeps what it was asked to share.
 namespace SocialConnector
 {
 	public class SocialConnector
 	{
-		public static void Share(string text, string url, string textureUrl) { throw new System.NotImplementedException(); }
+		public static string LastText, LastUrl, LastTextureUrl;
+
+		public static void Share(string text, string url, string textureUrl)
+		{
+			LastText = text;
+			LastUrl = url;
+			LastTextureUrl = textureUrl;
+		}
 	}
 }

@@ -1,14 +1,9 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-
+// Stand-in for UniWebView's logger: it keeps its log level.
 public class UniWebViewLogger
 {
-	public static UniWebViewLogger Instance { get; set; }
+	public static UniWebViewLogger Instance { get; } = new UniWebViewLogger();
 	public UniWebViewLogger.Level LogLevel { get; set; }
+
 	public enum Level
 	{
 		Off,
