@@ -1,22 +1,25 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class PuzzleChara
+/// <summary>
+/// One character of the battle team as the board uses it: its piece colour, skill and counts.
+/// </summary>
+public class PuzzleChara
 {
+	public UnitInfo Chara { get; private set; }
+	public EPanelColor ColorType { get; private set; }
+	// A second character of the same colour is drawn with the second sprite and aura set.
+	public bool UseSecondaryColor { get; private set; }
+	// Added to 1 when a piece of this character scores; buff skills raise it.
 	public float AttackMultiplier { get; set; }
-	public EPanelColor ColorType { get; set; }
-	public int PopCount { get; set; }
+	public GameObject SkillPrefab { get; private set; }
 	public PuzzleSkillBase Skill { get; set; }
-	public GameObject SkillPrefab { get; set; }
-	public bool UseSecondaryColor { get; set; }
-	public UnitInfo Chara { get; set; }
+	public int PopCount { get; set; }
+
+	public PuzzleChara(UnitInfo chara, bool useSecondaryColor, GameObject skillPrefab)
+	{
+		Chara = chara;
+		ColorType = chara.UnitPanelColorType;
+		UseSecondaryColor = useSecondaryColor;
+		SkillPrefab = skillPrefab;
+	}
 }

@@ -1,20 +1,60 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class ComboPopup : MonoBehaviour
+/// <summary>
+/// The combo counter shown over the board. It hides with an animation of HideAnimDuration.
+/// </summary>
+public class ComboPopup : MonoBehaviour
 {
-	public float HideAnimDuration { get; set; }
-	public bool IsPlayingHide { get; set; }
-	public void ShowCombo(int comboCount, Vector3 position) { throw new System.NotImplementedException(); }
-	public void StartHide() { throw new System.NotImplementedException(); }
-	public void StartHide(float comboTimer) { throw new System.NotImplementedException(); }
+	public Text ComboText;
+	public Animator Anim;
+	public float HideAnimDuration;
+
+	private float hideTimer;
+
+	public bool IsPlayingHide { get; private set; }
+
+	public void ShowCombo(int comboCount, Vector3 position)
+	{
+		ComboText.text = comboCount.ToString();
+		transform.position = position;
+		IsPlayingHide = false;
+		gameObject.SetActive(true);
+		Anim.speed = 1f;
+		Anim.Play("Show", 0, 0f);
+	}
+
+	public void StartHide()
+	{
+		StartHide(HideAnimDuration);
+	}
+
+	/// <summary>
+	/// The hide animation is stretched or shortened to end after the given time.
+	/// </summary>
+	public void StartHide(float comboTimer)
+	{
+		IsPlayingHide = true;
+		hideTimer = comboTimer;
+		if(comboTimer <= 0f)
+		{
+			gameObject.SetActive(false);
+			return;
+		}
+		Anim.speed = HideAnimDuration / comboTimer;
+		Anim.Play("Hide", 0, 0f);
+	}
+
+	private void Update()
+	{
+		if(!IsPlayingHide)
+		{
+			return;
+		}
+		hideTimer -= Engine.GameDeltaTime;
+		if(hideTimer <= 0f)
+		{
+			gameObject.SetActive(false);
+		}
+	}
 }

@@ -1,21 +1,15 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class PieceVisualData : MonoBehaviour
+/// <summary>
+/// Looks of a special piece type, on the prefab that the piece type names.
+/// </summary>
+public class PieceVisualData : MonoBehaviour
 {
-	public Sprite CharaTexture { get; set; }
-	public GameObject EraseEffect { get; set; }
-	public bool UseBoss1Tex { get; set; }
-	public bool UseBoss2Tex { get; set; }
-	public Sprite BaseTexture { get; set; }
-	public Sprite OverlayTexture { get; set; }
+	public Sprite BaseTexture;
+	public Sprite OverlayTexture;
+	// Replaced by the boss icon when UseBoss1Tex or UseBoss2Tex is set.
+	public Sprite CharaTexture;
+	public bool UseBoss1Tex;
+	public bool UseBoss2Tex;
+	public GameObject EraseEffect;
 }

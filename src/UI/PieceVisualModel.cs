@@ -1,18 +1,33 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
+using UI;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class PieceVisualModel : MonoBehaviour
+/// <summary>
+/// A modelled piece (a chest or bomb) that stands in for the flat panel.
+/// </summary>
+public class PieceVisualModel : MonoBehaviour
 {
-	public void PlayOpen() { throw new System.NotImplementedException(); }
-	public void SetCharaType(PuzzleChara lastValidChara) { throw new System.NotImplementedException(); }
-	public void SetParent(PieceBase parentPiece) { throw new System.NotImplementedException(); }
+	public Animator Anim;
+	public Image CharaImage;
+
+	public PieceBase ParentPiece { get; private set; }
+
+	public void SetParent(PieceBase parentPiece)
+	{
+		ParentPiece = parentPiece;
+	}
+
+	public void SetCharaType(PuzzleChara lastValidChara)
+	{
+		CharaImage.gameObject.SetActive(lastValidChara != null);
+		if(lastValidChara != null)
+		{
+			CharaImage.sprite = ResourceManager.LoadAsset<Sprite>(lastValidChara.Chara.CharaIconName);
+		}
+	}
+
+	public void PlayOpen()
+	{
+		Anim.Play("Open");
+	}
 }

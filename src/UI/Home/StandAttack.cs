@@ -1,17 +1,35 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class StandAttack : MonoBehaviour
+namespace UI.Home
 {
-	public void SetSize(float size) { throw new System.NotImplementedException(); }
-	public void ShowAuraOnly(EPanelColor auraColor, string arg1) { throw new System.NotImplementedException(); }
+    /// <summary>
+    /// The stand's aura and attack effect, coloured by the panel colour of its character.
+    /// </summary>
+    public class StandAttack : MonoBehaviour
+    {
+        public Animator Anim;
+        public GameObject AuraRoot;
+        public GameObject AttackRoot;
+        public ParticleSystem[] AuraParticles;
+        // By EPanelColor.
+        public Color[] AuraColorList;
+
+        public void SetSize(float size)
+        {
+            transform.localScale = new Vector3(size, size, size);
+        }
+
+        public void ShowAuraOnly(EPanelColor auraColor, string animName)
+        {
+            gameObject.SetActive(true);
+            AuraRoot.SetActive(true);
+            AttackRoot.SetActive(false);
+            for(int i = 0; i < AuraParticles.Length; i++)
+            {
+                var main = AuraParticles[i].main;
+                main.startColor = AuraColorList[(int)auraColor];
+            }
+            Anim.Play(animName);
+        }
+    }
 }
