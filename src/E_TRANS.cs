@@ -1,18 +1,9 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
+/// <summary>
+/// Index into MansionRoom.trs; OWNER and GUEST are also the chr slots, so they stay 0 and 1.
+/// </summary>
 public enum E_TRANS
 {
-	SPECIAL,
 	OWNER,
 	GUEST,
+	SPECIAL,
 }

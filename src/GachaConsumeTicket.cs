@@ -1,19 +1,12 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class GachaConsumeTicket
+/// <summary>
+/// A ticket a gacha accepts and how many a single and a ten-draw take.
+/// </summary>
+[Serializable]
+public class GachaConsumeTicket
 {
-	public GachaConsumeTicket() { }
-	public int Id { get; set; }
-	public int Num { get; set; }
-	public int Num10 { get; set; }
+	public int Id;
+	public int Num;
+	public int Num10;
 }

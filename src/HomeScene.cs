@@ -913,7 +913,7 @@ public class HomeScene : SceneBase
             else if (this.setupStep < 10)
                 this.setupStep = 10;
 
-            if (this.setupStep < 20)
+            if (this.setupStep >= 10 && this.setupStep < 20)
             {
                 if (this.tutorialUI == null && (this.lastSceneName == "TitleScene" || this.lastSceneName == "DownloadScene"))
                 {

@@ -1,16 +1,14 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class UIRoomInfo : MonoBehaviour
+/// <summary>
+/// The room information panel of the mansion page. It is playing while its clip runs.
+/// </summary>
+public class UIRoomInfo : MonoBehaviour
 {
-	public bool IsPlaying { get; set; }
+	public Animator anim;
+
+	public bool IsPlaying
+	{
+		get { return gameObject.activeInHierarchy && anim.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f; }
+	}
 }

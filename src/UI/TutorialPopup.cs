@@ -1,21 +1,43 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
 namespace UI
 {
-	public partial class TutorialPopup : MonoBehaviour
+	/// <summary>
+	/// A help or tutorial message with an optional picture. It shows itself on ShowMenu and hides
+	/// itself when closed, so callers wait for it to be inactive. It works while the game's time is
+	/// stopped.
+	/// </summary>
+	public class TutorialPopup : MonoBehaviour
 	{
-		public bool IsShowing { get; set; }
-		public void SetImage(Sprite sprite) { throw new System.NotImplementedException(); }
-		public void ShowMenu(string text) { throw new System.NotImplementedException(); }
+		public TextMeshProUGUI text;
+		public Image image;
+		public Button closeButton;
+
+		public bool IsShowing { get { return gameObject.activeSelf; } }
+
+		void Awake()
+		{
+			closeButton.onClick.AddListener(() =>
+			{
+				HomeScene.PlaySound(SoundId.SE_0060_Close);
+				gameObject.SetActive(false);
+			});
+		}
+
+		public void ShowMenu(string text)
+		{
+			gameObject.SetActive(true);
+			this.text.text = text;
+			image.gameObject.SetActive(false);
+			HomeScene.PlaySound(SoundId.SE_0050_Open);
+		}
+
+		public void SetImage(Sprite sprite)
+		{
+			image.sprite = sprite;
+			image.gameObject.SetActive(sprite != null);
+		}
 	}
 }

@@ -1,17 +1,8 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
 namespace UI.Home
 {
+	/// <summary>
+	/// ChallengeWindow buttons; the first three equal their TabType.
+	/// </summary>
 	public enum ButtonType
 	{
 		DAILY,

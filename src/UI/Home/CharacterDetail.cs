@@ -1,25 +1,186 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
 using TMPro;
+using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
+using UnityEngine.UI;
 using UI.Home;
-using Mansion3d;
 
-public partial class CharacterDetail : MonoBehaviour
+/// <summary>
+/// キャラクター詳細. Shows one unit of the character select page with the other units of the same
+/// character; a swipe or a tap on one of them shows it instead. From here the level cap is raised
+/// (UnlockWindow) and skill tickets are used (SkillTicketWindow).
+/// </summary>
+public class CharacterDetail : MonoBehaviour
 {
-	public ulong Id { get; set; }
-	public bool IsTicketWindow { get; set; }
-	public bool IsUnlockWindow { get; set; }
-	public void OnClickedBack() { throw new System.NotImplementedException(); }
-	public void onClickedHelp(bool arg0) { throw new System.NotImplementedException(); }
-	public void OnEndDrag() { throw new System.NotImplementedException(); }
-	public void OnPointerDown(BaseEventData eventData) { throw new System.NotImplementedException(); }
-	public void OnPointerUp(BaseEventData eventData) { throw new System.NotImplementedException(); }
-	public void SetSelected(ulong arg0) { throw new System.NotImplementedException(); }
-	public IEnumerator Setup(CharacterSelect arg0, ulong unit_id) { throw new System.NotImplementedException(); }
+	public TextMeshProUGUI nameText;
+	public TextMeshProUGUI levelText;
+	public TextMeshProUGUI powerText;
+	public TextMeshProUGUI skillNameText;
+	public TextMeshProUGUI skillLevelText;
+	public TextMeshProUGUI skillDescText;
+	public TextMeshProUGUI leaderSkillText;
+	/// <summary>Where the icons of the character's units go.</summary>
+	public Transform iconRoot;
+	public Button unlockButton;
+	public Button skillTicketButton;
+	public Button helpButton;
+	public GameObject skillTicketWindowPrefab;
+
+	const string IconName = "CharacterBondsIcon";
+	/// <summary>A horizontal swipe longer than this, in viewport widths, turns to the next unit.</summary>
+	const float SWIPE = 0.1f;
+
+	CharacterSelect chrSelect;
+	ulong[] unitIds;
+	UnlockWindow unlockWindow;
+	SkillTicketWindow skillTicketWindow;
+	Vector3 downPos;
+	bool pressed;
+
+	public ulong Id { get; private set; }
+	public bool IsUnlockWindow { get { return unlockWindow != null; } }
+	public bool IsTicketWindow { get { return skillTicketWindow != null; } }
+
+	void Start()
+	{
+		unlockButton.onClick.AddListener(() => { StartCoroutine(openUnlockWindow()); });
+		skillTicketButton.onClick.AddListener(() => { openSkillTicketWindow(); });
+		helpButton.onClick.AddListener(() => { onClickedHelp(true); });
+	}
+
+	public IEnumerator Setup(CharacterSelect chrSelect, ulong unit_id)
+	{
+		this.chrSelect = chrSelect;
+
+		// The units of the same character, in the player's order.
+		unitIds = System.Array.FindAll(AppClient.GetPlayerUnitAll(), c => c / 10000 == unit_id / 10000);
+		var prefab = HomeScene.Instance.GetCharacterIconObj(IconName);
+		var coLoad = new System.Collections.Generic.List<Coroutine>();
+		for (int i = 0; i < unitIds.Length; i++)
+		{
+			var icon = Instantiate(prefab, iconRoot, false).GetComponent<CharacterIcon>();
+			coLoad.Add(StartCoroutine(icon.Setup(chrSelect, this, unitIds[i])));
+		}
+		SetSelected(unit_id);
+		for (int i = 0; i < coLoad.Count; i++)
+		{
+			yield return coLoad[i];
+		}
+	}
+
+	/// <summary>
+	/// Shows unit_id.
+	/// </summary>
+	public void SetSelected(ulong unit_id)
+	{
+		var unitInfo = ResourceManager.CharacterDatabase.GetUnitData(unit_id);
+		if (unitInfo == null)
+		{
+			return;
+		}
+		Id = unit_id;
+		nameText.text = unitInfo.CharacterName;
+		levelText.text = string.Format("{0}/{1}", unitInfo.variant.Level, unitInfo.variant.MaxLevel);
+		powerText.text = unitInfo.AttackPower.ToString("N0");
+		skillNameText.text = unitInfo.SkillName;
+		skillLevelText.text = string.Format("{0}/{1}", unitInfo.variant.SkillLevel, unitInfo.variant.SkillMaxLevel);
+		skillDescText.text = unitInfo.SkillDesc;
+		leaderSkillText.text = unitInfo.LeaderSkillDesc;
+		unlockButton.gameObject.SetActive(unitInfo.variant.Level >= unitInfo.variant.MaxLevel);
+	}
+
+	public void OnPointerDown(BaseEventData eventData)
+	{
+		pressed = true;
+		downPos = Engine.UiCamera.ScreenToViewportPoint(Input.mousePosition);
+	}
+
+	/// <summary>
+	/// Ends a swipe: left shows the next unit, right the previous one.
+	/// </summary>
+	public void OnPointerUp(BaseEventData eventData)
+	{
+		if (!pressed || IsUnlockWindow || IsTicketWindow)
+		{
+			return;
+		}
+		pressed = false;
+		var dx = Engine.UiCamera.ScreenToViewportPoint(Input.mousePosition).x - downPos.x;
+		if (Mathf.Abs(dx) < SWIPE)
+		{
+			return;
+		}
+		var index = System.Array.IndexOf(unitIds, Id) + (dx < 0 ? 1 : -1);
+		if (0 <= index && index < unitIds.Length)
+		{
+			HomeScene.PlaySound(SoundId.SE_0090_SlideUI);
+			SetSelected(unitIds[index]);
+		}
+	}
+
+	public void OnEndDrag()
+	{
+		pressed = false;
+	}
+
+	/// <summary>
+	/// Closes the open sub-window.
+	/// </summary>
+	public void OnClickedBack()
+	{
+		if (unlockWindow != null)
+		{
+			unlockWindow.OnClickedBack();
+		}
+		else if (skillTicketWindow != null)
+		{
+			skillTicketWindow.OnClickedBack();
+		}
+	}
+
+	/// <param name="sound">False when opened by itself on the first visit.</param>
+	public void onClickedHelp(bool sound)
+	{
+		if (sound)
+		{
+			HomeScene.PlaySound(SoundId.SE_0010_OK);
+		}
+		AppClient.SpotTutorial.OpenCharacterDetail(transform);
+	}
+
+	IEnumerator openUnlockWindow()
+	{
+		if (IsUnlockWindow || IsTicketWindow)
+		{
+			yield break;
+		}
+		HomeScene.PlaySound(SoundId.SE_0010_OK);
+		var res = ResourceManager.LoadAssetAsync<GameObject>("UnitUnLockWindow");
+		yield return new WaitUntil(() => res.IsDone);
+		var obj = Instantiate(res.GetAsset<GameObject>(), transform);
+		unlockWindow = obj.GetComponent<UnlockWindow>();
+		unlockWindow.Setup(Id, transform);
+		yield return new WaitUntil(() => unlockWindow.Result != UnlockWindow.WindowResult.PENDING);
+		Destroy(obj);
+		unlockWindow = null;
+		SetSelected(Id);
+		chrSelect.ResetTags();
+	}
+
+	void openSkillTicketWindow()
+	{
+		if (IsUnlockWindow || IsTicketWindow)
+		{
+			return;
+		}
+		HomeScene.PlaySound(SoundId.SE_0010_OK);
+		var obj = Instantiate(skillTicketWindowPrefab, transform, false);
+		skillTicketWindow = obj.GetComponent<SkillTicketWindow>();
+		skillTicketWindow.Open(ResourceManager.CharacterDatabase.GetUnitData(Id), (num) =>
+		{
+			// The window destroys itself after the callback.
+			skillTicketWindow = null;
+			SetSelected(Id);
+		});
+	}
 }

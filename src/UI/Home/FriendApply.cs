@@ -1,18 +1,16 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
 namespace UI.Home
 {
-	public partial class FriendApply : UI.Home.PageBase
+	/// <summary>
+	/// フレンド申請承認ページ.
+	/// </summary>
+	public class FriendApply : PageBase
 	{
+		public override void OnClicked(HomeScene.ButtonId id)
+		{
+			if(id == HomeScene.ButtonId.Back)
+			{
+				Selected = Previous;
+			}
+		}
 	}
 }

@@ -1,19 +1,18 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
 using UI.Home;
-using Mansion3d;
 
-public partial class GachaBase : UI.Home.PageBase
+/// <summary>
+/// A gacha page. Its banners (UIGachaBanner) and buttons (UIGachaButton) ask the page to confirm
+/// a draw or to show a gacha's contents.
+/// </summary>
+public abstract class GachaBase : PageBase
 {
-	public bool IsBusy { get; set; }
-	public Sprite[] priceIcon { get; set; }
-	public virtual void OpenConfirm(GachaInfo info, GachaKindInfo kind) { throw new System.NotImplementedException(); }
-	public virtual void OpenDetail(GachaInfo info) { throw new System.NotImplementedException(); }
+	/// <summary>Price icons: coin, diamond, ticket.</summary>
+	public Sprite[] priceIcon;
+
+	/// <summary>True while a draw or a window is in progress; the banners ignore taps then.</summary>
+	public bool IsBusy { get; protected set; }
+
+	public abstract void OpenConfirm(GachaInfo info, GachaKindInfo kind);
+	public abstract void OpenDetail(GachaInfo info);
 }

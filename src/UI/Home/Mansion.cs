@@ -715,6 +715,10 @@ namespace UI.Home
 					Selected = PageId.CharacterSelect;
 					break;
 
+				case HomeScene.ButtonId.FriendList:
+					Selected = PageId.FriendList;
+					break;
+
 				case HomeScene.ButtonId.CharaChange:
 					break;
 

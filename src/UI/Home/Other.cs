@@ -1,20 +1,25 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
 namespace UI.Home
 {
-	public partial class Other : UI.Home.PageBase
+	/// <summary>
+	/// その他ページ. Its legal-notice buttons are scene buttons that HomeScene opens in the web view
+	/// from the game server's pages.
+	/// </summary>
+	public class Other : PageBase
 	{
-		public static string PaymentServicesActURL { get; set; }
-		public static string SpecifiedCommercialTransactionsActURL { get; set; }
+		public static string PaymentServicesActURL { get { return WebApiManager.BaseURL + "webview/law/payment.html"; } }
+		public static string SpecifiedCommercialTransactionsActURL { get { return WebApiManager.BaseURL + "webview/law/commercial.html"; } }
+
+		public override void OnClicked(HomeScene.ButtonId id)
+		{
+			// Back is ignored while a web view is open.
+			if(HomeScene.Instance.IsWebViewOpened)
+			{
+				return;
+			}
+			if(id == HomeScene.ButtonId.Back)
+			{
+				Selected = Previous;
+			}
+		}
 	}
 }

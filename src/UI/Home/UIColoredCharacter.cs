@@ -1,17 +1,33 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class UIColoredCharacter : MonoBehaviour
+/// <summary>
+/// Tints every mesh of a character model, e.g. to fade it in or out. It works on a model that is
+/// not shown yet.
+/// </summary>
+public class UIColoredCharacter : MonoBehaviour
 {
-	public bool IsReady { get; set; }
-	public void SetColor(Color arg0) { throw new System.NotImplementedException(); }
+	Renderer[] renderers;
+
+	Renderer[] Renderers
+	{
+		get
+		{
+			if (renderers == null || renderers.Length == 0)
+			{
+				renderers = GetComponentsInChildren<Renderer>(true);
+			}
+			return renderers;
+		}
+	}
+
+	/// <summary>True once the model's meshes are there.</summary>
+	public bool IsReady { get { return Renderers.Length > 0; } }
+
+	public void SetColor(Color color)
+	{
+		foreach (var r in Renderers)
+		{
+			r.material.color = color;
+		}
+	}
 }

@@ -1,34 +1,68 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
 namespace UI.Home
 {
-	public partial class UIHeader : MonoBehaviour
+	public class UIHeader : MonoBehaviour
 	{
-		public void ActivateBeneCountTicker(bool arg0, bool arg1) { throw new System.NotImplementedException(); }
-		public void ActivateChallengeBadge(bool arg0) { throw new System.NotImplementedException(); }
-		public void ActivateFriendTab(int tabId) { throw new System.NotImplementedException(); }
-		public void ActivatePresentBadge(bool arg0) { throw new System.NotImplementedException(); }
-		public TextMeshProUGUI charaName { get; set; }
-		public void EnableDiaPurchaseButton(bool arg0) { throw new System.NotImplementedException(); }
-		public bool IsActiveChallengeBadge { get; set; }
-		public bool IsActivePresentBadge { get; set; }
-		public TextMeshProUGUI itemName { get; set; }
-		public TextMeshProUGUI itemSide { get; set; }
-		public TextMeshProUGUI itemType { get; set; }
-		public UICoin UIHeaderCoin { get; set; }
-		public UIPoint UIHeaderPoint { get; set; }
-		public UIRank rank { get; set; }
-		public Image storyCardBanner { get; set; }
-		public TextMeshProUGUI storyCardProgress { get; set; }
+		public TextMeshProUGUI charaName;
+		public TextMeshProUGUI itemName;
+		public TextMeshProUGUI itemSide;
+		public TextMeshProUGUI itemType;
+		public UICoin UIHeaderCoin;
+		public UIPoint UIHeaderPoint;
+		public UIDiamond diamond;
+		public UIRank rank;
+		public Image storyCardBanner;
+		public TextMeshProUGUI storyCardProgress;
+
+		public GameObject presentBadge;
+		public GameObject challengeBadge;
+
+		/// <summary>Bene count ticker; its Animator has the states IN and OUT.</summary>
+		public Animator beneCountTicker;
+		public TextMeshProUGUI beneCountText;
+
+		/// <summary>Friend list tabs, indexed by listKindId; the selected one is not clickable.</summary>
+		public Button[] friendTabs;
+
+		public bool IsActivePresentBadge { get { return presentBadge.activeSelf; } }
+		public bool IsActiveChallengeBadge { get { return challengeBadge.activeSelf; } }
+
+		public void ActivatePresentBadge(bool active)
+		{
+			presentBadge.SetActive(active);
+		}
+
+		public void ActivateChallengeBadge(bool active)
+		{
+			challengeBadge.SetActive(active);
+		}
+
+		/// <summary>
+		/// Shows or hides the number of benes received; immediate jumps to the end of the clip.
+		/// </summary>
+		public void ActivateBeneCountTicker(bool active, bool immediate)
+		{
+			if (active)
+			{
+				beneCountText.text = WebApiManager.BeneCount.ToString();
+			}
+			beneCountTicker.Play(active ? "IN" : "OUT", 0, immediate ? 1f : 0f);
+		}
+
+		public void ActivateFriendTab(int tabId)
+		{
+			for (int i = 0; i < friendTabs.Length; i++)
+			{
+				friendTabs[i].interactable = (i != tabId);
+			}
+		}
+
+		public void EnableDiaPurchaseButton(bool enable)
+		{
+			diamond.EnablePlusButton(enable);
+		}
 	}
 }

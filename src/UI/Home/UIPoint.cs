@@ -1,19 +1,46 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
 namespace UI.Home
 {
-	public partial class UIPoint : MonoBehaviour
+	/// <summary>
+	/// ヘッダーのポイント数. Counts toward the player's shopping points.
+	/// </summary>
+	public class UIPoint : MonoBehaviour
 	{
-		public void SetDirect(int val) { throw new System.NotImplementedException(); }
+		[SerializeField]
+		public Text text;			// ショッピングポイント
+
+		UIDigits digits;
+
+		private System.Collections.IEnumerator Start()
+		{
+			yield return new WaitUntil(() => ResourceManager.IsMasterDataReady && ResourceManager.IsPlayerDataReady);
+
+			if (digits == null)
+			{
+				digits = new UIDigits(this.text, ResourceManager.PlayerData.ShoppingPoint, "N0");
+			}
+		}
+
+		private void Update()
+		{
+			if (digits != null)
+			{
+				digits.Update(ResourceManager.PlayerData.ShoppingPoint);
+			}
+		}
+
+		/// <summary>
+		/// Shows val at once; the display then counts from it to the player's shopping points.
+		/// </summary>
+		public void SetDirect(int val)
+		{
+			if (digits == null)
+			{
+				digits = new UIDigits(this.text, val, "N0");
+			}
+			digits.SetDirect(val);
+		}
 	}
 }

@@ -1,17 +1,45 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
-public partial class UIShadowCharacter : MonoBehaviour
+/// <summary>
+/// Gives a character model a flat drop shadow through its shader: an offset in screen units and a
+/// colour.
+/// </summary>
+public class UIShadowCharacter : MonoBehaviour
 {
-	public void SetColor(int arg0, int arg1, int arg2, float arg3) { throw new System.NotImplementedException(); }
-	public void SetOffset(float sx, int sy, int sz) { throw new System.NotImplementedException(); }
+	Renderer[] renderers;
+
+	Renderer[] Renderers
+	{
+		get
+		{
+			if (renderers == null)
+			{
+				renderers = GetComponentsInChildren<Renderer>(true);
+			}
+			return renderers;
+		}
+	}
+
+	public void SetOffset(float sx, int sy, int sz)
+	{
+		foreach (var r in Renderers)
+		{
+			r.material.SetFloat("_ShadowOffsetX", sx);
+			r.material.SetFloat("_ShadowOffsetY", sy);
+			r.material.SetFloat("_ShadowOffsetZ", sz);
+		}
+	}
+
+	/// <param name="r">Red, 0 to 255.</param>
+	/// <param name="g">Green, 0 to 255.</param>
+	/// <param name="b">Blue, 0 to 255.</param>
+	/// <param name="a">Alpha, 0 to 1.</param>
+	public void SetColor(int r, int g, int b, float a)
+	{
+		var color = new Color(r / 255f, g / 255f, b / 255f, a);
+		foreach (var renderer in Renderers)
+		{
+			renderer.material.SetColor("_ShadowColor", color);
+		}
+	}
 }

@@ -1,39 +1,83 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
 
 namespace UI.Home
 {
-	public partial class UITutorial : MonoBehaviour
+	/// <summary>
+	/// The game tutorial's overlay in the home scene. The step is kept in the saved options; the
+	/// overlay shows the tutorial's messages and highlights what the player should tap.
+	/// </summary>
+	public class UITutorial : MonoBehaviour
 	{
-		public void ActivateFxBackButton(bool arg0) { throw new System.NotImplementedException(); }
-		public void ActivateFxNextButton(bool arg0) { throw new System.NotImplementedException(); }
-		public void ActivateFxRoom(bool arg0) { throw new System.NotImplementedException(); }
-		public IEnumerator CoSetStep(UITutorial.StepId battle3) { throw new System.NotImplementedException(); }
-		public bool IsActiveFx { get; set; }
-		public bool IsBattle3 { get; set; }
-		public bool IsGacha { get; set; }
-		public bool IsMansion { get; set; }
-		public bool IsStart { get; set; }
-		public IEnumerator PopupAndWait(int arg0) { throw new System.NotImplementedException(); }
-		public void SetStep(UITutorial.StepId mansion) { throw new System.NotImplementedException(); }
+		/// <summary>
+		/// Saved as AppOptions.TutorialStep; new options start at Start (1) and the tutorial runs
+		/// until Completed (0).
+		/// </summary>
 		public enum StepId
 		{
 			Completed,
-			Gacha,
-			Battle3,
+			Start,
 			Battle1,
 			Battle2,
-			Start,
+			Gacha,
+			Battle3,
 			Mansion,
+		}
+
+		public TutorialPopup popup;
+		/// <summary>Highlights of a room, the Back button and the Next button.</summary>
+		public GameObject fxRoom;
+		public GameObject fxBackButton;
+		public GameObject fxNextButton;
+
+		StepId Step { get { return (StepId)AppClient.AppOptions.TutorialStep; } }
+		public bool IsStart { get { return Step == StepId.Start; } }
+		public bool IsGacha { get { return Step == StepId.Gacha; } }
+		public bool IsBattle3 { get { return Step == StepId.Battle3; } }
+		public bool IsMansion { get { return Step == StepId.Mansion; } }
+		/// <summary>True while a highlight is shown.</summary>
+		public bool IsActiveFx { get { return fxRoom.activeSelf || fxBackButton.activeSelf || fxNextButton.activeSelf; } }
+
+		/// <summary>
+		/// Moves the tutorial to step and saves it.
+		/// </summary>
+		public void SetStep(StepId step)
+		{
+			AppClient.AppOptions.TutorialStep = (int)step;
+			AppClient.SaveOptions();
+		}
+
+		/// <summary>
+		/// SetStep for a coroutine: it returns once the step is saved and a frame has passed.
+		/// </summary>
+		public IEnumerator CoSetStep(StepId step)
+		{
+			SetStep(step);
+			yield return null;
+		}
+
+		/// <summary>
+		/// Shows tutorial message id (text "Tutorial" + id) and waits until the player closes it.
+		/// </summary>
+		public IEnumerator PopupAndWait(int id)
+		{
+			popup.ShowMenu(ResourceManager.TextDatabase.GetCommonText("Tutorial" + id));
+			yield return new WaitUntil(() => !popup.IsShowing);
+		}
+
+		public void ActivateFxRoom(bool active)
+		{
+			fxRoom.SetActive(active);
+		}
+
+		public void ActivateFxBackButton(bool active)
+		{
+			fxBackButton.SetActive(active);
+		}
+
+		public void ActivateFxNextButton(bool active)
+		{
+			fxNextButton.SetActive(active);
 		}
 	}
 }

@@ -1,17 +1,8 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Purchasing;
-using UI;
-using UI.Home;
-using Mansion3d;
-
 namespace UI.Home
 {
+	/// <summary>
+	/// Which list a FriendBanner was made for.
+	/// </summary>
 	public enum friendModeId
 	{
 		follow,
