@@ -82,9 +82,9 @@ namespace GameServer
 			int status = 200;
 			byte[] bytes;
 			string file = Path.Combine(dataDir, path);
-			if (path.StartsWith("AssetBundles/") && File.Exists(file))
+			if ((path.StartsWith("AssetBundles/") || path.StartsWith("banners/")) && File.Exists(file))
 			{
-				// The asset bundles and their list are plain files.
+				// The asset bundles, their list and the banner images are plain files.
 				bytes = File.ReadAllBytes(file);
 			}
 			else
@@ -92,6 +92,11 @@ namespace GameServer
 				JObject answer;
 				lock (this) { answer = Answer(path, string.IsNullOrEmpty(body) ? new JObject() : JObject.Parse(body), out status); }
 				answer["server_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+				// Banner images are served from here too.
+				foreach (var url in answer.SelectTokens("$..banner_url").OfType<JValue>().Where(v => !((string)v).StartsWith("http")))
+				{
+					url.Value = root + (string)url;
+				}
 				bytes = Encoding.UTF8.GetBytes(answer.ToString(Newtonsoft.Json.Formatting.None));
 				context.Response.ContentType = "application/json";
 			}
