@@ -66,6 +66,12 @@ namespace UnityEngine
 			startedAt = Now;
 		}
 
+		internal void Restart()
+		{
+			played = 0f;
+			startedAt = Now;
+		}
+
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
 			new AnimatorStateInfo { shortNameHash = state, normalizedTime = Normalized };
 

@@ -68,6 +68,8 @@ namespace UnityEngine
 
 		void BecameActive()
 		{
+			// An animator starts its state afresh when its object comes alive, as in Unity.
+			foreach (var a in components.OfType<Animator>()) a.Restart();
 			foreach (var b in components.OfType<MonoBehaviour>().ToArray())
 			{
 				if (!Alive(b) || !activeInHierarchy) continue;

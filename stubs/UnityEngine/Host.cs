@@ -39,8 +39,10 @@ namespace UnityEngine
 		// Destroys every object and clears time, scene, PlayerPrefs cache and input.
 		public static void Reset()
 		{
-			foreach (var go in GameObject.all.Where(g => g.transform.parent == null).ToArray())
-				Object.DestroyNow(go);
+			// An OnDestroy may make a singleton again; what it makes goes too.
+			for (int pass = 0; pass < 10 && GameObject.all.Count > 0; pass++)
+				foreach (var go in GameObject.all.Where(g => g.transform.parent == null).ToArray())
+					Object.DestroyNow(go);
 			GameObject.all.Clear();
 			behaviours.Clear();
 			coroutines.Clear();
