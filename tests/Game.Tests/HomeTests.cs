@@ -15,20 +15,20 @@ public class HomeTests
 {
 	// ---- building the scene and its prefabs as the editor would ----
 
-	static GameObject Obj(string name, Transform parent = null)
+	internal static GameObject Obj(string name, Transform parent = null)
 	{
 		var go = new GameObject(name);
 		if (parent != null) go.transform.SetParent(parent, false);
 		return go;
 	}
 
-	static T Add<T>(string name, Transform parent) where T : Component => Obj(name, parent).AddComponent<T>();
-	static TextMeshProUGUI Text(string name, Transform parent) => Add<TextMeshProUGUI>(name, parent);
-	static Animator Anim(string name, Transform parent) => Add<Animator>(name, parent);
-	static Button Btn(string name, Transform parent) => Add<Button>(name, parent);
+	internal static T Add<T>(string name, Transform parent) where T : Component => Obj(name, parent).AddComponent<T>();
+	internal static TextMeshProUGUI Text(string name, Transform parent) => Add<TextMeshProUGUI>(name, parent);
+	internal static Animator Anim(string name, Transform parent) => Add<Animator>(name, parent);
+	internal static Button Btn(string name, Transform parent) => Add<Button>(name, parent);
 
 	// Built inactive so nothing runs before its fields are set, then registered as a prefab.
-	static GameObject Prefab(string name, Action<GameObject> build)
+	internal static GameObject Prefab(string name, Action<GameObject> build)
 	{
 		var go = new GameObject(name);
 		go.SetActive(false);
@@ -38,7 +38,7 @@ public class HomeTests
 	}
 
 	// A prefab held in a field rather than loaded by name.
-	static GameObject Template(string name, Action<GameObject> build = null)
+	internal static GameObject Template(string name, Action<GameObject> build = null)
 	{
 		var go = new GameObject(name);
 		go.SetActive(false);
@@ -46,7 +46,7 @@ public class HomeTests
 		return Host.MakePrefab(go);
 	}
 
-	static void Click(Button button) => button.OnPointerClick(new PointerEventData());
+	internal static void Click(Button button) => button.OnPointerClick(new PointerEventData());
 
 	static void Tap()
 	{
@@ -58,7 +58,7 @@ public class HomeTests
 		Host.Step();
 	}
 
-	static HomeScene scene;
+	internal static HomeScene scene;
 
 	// The engine, the server and the player as the title scene leaves them, then the home scene.
 	static void Boot(int tutorialStep = (int)UITutorial.StepId.Completed, Action morePrefabs = null)
@@ -82,7 +82,7 @@ public class HomeTests
 	}
 
 	// Boots and closes the login bonus the server has for the player, up to the idle mansion.
-	static void BootToMansion()
+	internal static void BootToMansion()
 	{
 		Boot();
 		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoginBonusWindow>() is LoginBonusWindow w && w.IsReady));
@@ -90,7 +90,7 @@ public class HomeTests
 		Assert.True(Host.RunUntil(() => IsIdle));
 	}
 
-	static bool IsIdle => scene.stateMachine != null && scene.stateMachine.CurrentStateId == (int)HomeScene.State.Main
+	internal static bool IsIdle => scene.stateMachine != null && scene.stateMachine.CurrentStateId == (int)HomeScene.State.Main
 		&& scene.IsReady && HomeScene.TransitionCtl.IsNone && !scene.IsFrameAnimClosing
 		&& UnityEngine.Object.FindObjectOfType<LoginBonusWindow>() == null;
 
@@ -275,7 +275,7 @@ public class HomeTests
 		f.guest = guest.AddComponent<UIGuestButton>();
 		f.guest.iconRoot = Obj("IconRoot", guest.transform).transform;
 		f.guest.iconAnim = Anim("IconAnim", guest.transform);
-		foreach (var name in new[] { "GachaButton", "CharaButton", "ShopButton", "MakeoverButton2", "PlaceButton", "BattleButton", "FriendListButton", "QuestionButton" })
+		foreach (var name in new[] { "GachaButton", "CharaButton", "ShopButton", "MakeoverButton2", "PlaceButton", "BattleButton", "BattleStartButton", "FriendListButton", "QuestionButton" })
 			Btn(name, f.transform);
 
 		root.SetActive(true);

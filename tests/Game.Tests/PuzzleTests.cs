@@ -174,7 +174,7 @@ public class PuzzleTests
 	/// once the scene is registered. With run false the scene's own start does not run, so a test
 	/// drives the stage itself.
 	/// </summary>
-	static PuzzleScene BuildScene(bool run, Action<PuzzleStage> configure = null)
+	internal static PuzzleScene BuildScene(bool run, Action<PuzzleStage> configure = null)
 	{
 		var skill = Prefab<PuzzleSkillBase>("Skill", s => s.EraseEffectPrefab = Prefab("SkillErase", go => go.AddComponent<OneShotEffect>().Anim = go.AddComponent<Animator>()));
 		// The boss's skills and the special pieces' looks are loaded by name; the generic skills

@@ -541,7 +541,8 @@ namespace UI.Home
                         return;
                     }
 
-                    if (Selected != PageId.BattlePrepare)
+                    // Nothing starts while a page change is pending, the battle's own included.
+                    if (Selected != PageId.None)
                     {
                         return;
                     }
