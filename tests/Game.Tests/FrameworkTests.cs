@@ -21,13 +21,7 @@ public class FrameworkTests
 	// A new start on the same server and persistent data.
 	static void StartEngineAgain(string scene)
 	{
-		SceneManager.LoadScene(scene);
-		var main = new GameObject("MainCamera") { tag = Tag.MainCamera };
-		main.AddComponent<Camera>();
-		main.AddComponent<MainCamera>();
-		var ui = new GameObject("UiCamera") { tag = Tag.UiCamera };
-		ui.AddComponent<Camera>();
-		Engine.Setup();
+		TestServer.StartScene(scene);
 	}
 
 	static T Inactive<T>(string name, Transform parent = null) where T : Component

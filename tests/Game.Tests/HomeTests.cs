@@ -66,13 +66,7 @@ public class HomeTests
 		TestServer.Start();
 		// Static request state outlives Host.Reset; a fresh start has made no date request yet.
 		AppClient.ReqWebApiDate = AppClient.ReqWebApiDateState.None;
-		SceneManager.LoadScene("HomeScene");
-		var main = new GameObject("MainCamera") { tag = Tag.MainCamera };
-		main.AddComponent<Camera>();
-		main.AddComponent<MainCamera>();
-		var ui = new GameObject("UiCamera") { tag = Tag.UiCamera };
-		ui.AddComponent<Camera>();
-		Engine.Setup();
+		TestServer.StartScene("HomeScene");
 		Assert.True(Host.RunUntil(() => ResourceManager.IsPlayerDataReady));
 		AppClient.AppOptions.TutorialStep = tutorialStep;
 		EngineSingleton<UIManager>.Instance.commonDialogPrefab = DialogPrefab();

@@ -18,13 +18,7 @@ public class PuzzleTests
 	static void Boot()
 	{
 		TestServer.Start();
-		SceneManager.LoadScene("PuzzleScene");
-		var main = new GameObject("MainCamera") { tag = Tag.MainCamera };
-		main.AddComponent<Camera>();
-		main.AddComponent<MainCamera>();
-		var ui = new GameObject("UiCamera") { tag = Tag.UiCamera };
-		ui.AddComponent<Camera>();
-		Engine.Setup();
+		TestServer.StartScene("PuzzleScene");
 		var resourceManager = ResourceManager.Instance;
 		resourceManager.StartCoroutine(resourceManager.CoSetupTextTable());
 		resourceManager.StartCoroutine(resourceManager.CoSetupMasterData(true));

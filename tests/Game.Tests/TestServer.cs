@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 // Starts the game server stand-in for a test and points the game at it.
 static class TestServer
@@ -17,6 +18,18 @@ static class TestServer
 		current = new GameServer.Server(Path.Combine(AppContext.BaseDirectory, "GameServer", "data"));
 		WebApiManager.BaseURL = "http://127.0.0.1:" + current.Start() + "/";
 		return current;
+	}
+
+	// Loads the scene, makes the cameras that the engine finds by tag, and sets the engine up.
+	public static void StartScene(string scene)
+	{
+		SceneManager.LoadScene(scene);
+		var main = new GameObject("MainCamera") { tag = Tag.MainCamera };
+		main.AddComponent<Camera>();
+		main.AddComponent<MainCamera>();
+		var ui = new GameObject("UiCamera") { tag = Tag.UiCamera };
+		ui.AddComponent<Camera>();
+		Engine.Setup();
 	}
 
 	// Runs the frame loop until the request is answered.
