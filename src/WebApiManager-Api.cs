@@ -556,14 +556,9 @@ public partial class WebApiManager
 		}
 	}
 
-	// The list answer sets up the gacha and prize tables.
 	public static ApiGashaList StartApiGashaList()
 	{
-		return start( new ApiGashaList(), api =>
-		{
-			ResourceManager.GachaDatabase.SetupGacha( api.ResponseData );
-			ResourceManager.GachaDatabase.SetupPrize( api.ResponseData );
-		} );
+		return start( new ApiGashaList() );
 	}
 
 	[Serializable]

@@ -182,7 +182,10 @@ public class WebApiTests
 		Boot();
 		var api = TestServer.Run(WebApiManager.StartApiGashaList());
 		Assert.Equal(WebApiStatus.OK, api.StatusCode);
+		// As the gacha page does with the list answer.
 		var db = ResourceManager.GachaDatabase;
+		Assert.True(db.SetupGacha(api.ResponseData));
+		Assert.True(db.SetupPrize(api.ResponseData));
 
 		Assert.Equal(new[] { 2 }, db.GetActiveGachaByType(GachaType.Premium).Select(g => g.Id));
 		Assert.Equal(new[] { 1 }, db.GetActiveGachaByType(GachaType.Normal).Select(g => g.Id));
