@@ -10,7 +10,6 @@ public class StateMachine : MonoBehaviour
 {
     class State
     {
-        public string Name;
         public Action<StateMachine> Enter;
         public Action<StateMachine> Tick;
         public Action<StateMachine> Exit;
@@ -31,7 +30,7 @@ public class StateMachine : MonoBehaviour
 
     public void RegisterState(int id, string name, Action<StateMachine> enter, Action<StateMachine> tick, Action<StateMachine> exit)
     {
-        states[id] = new State { Name = name, Enter = enter, Tick = tick, Exit = exit };
+        states[id] = new State { Enter = enter, Tick = tick, Exit = exit };
     }
 
     public void ReserveState(int id)

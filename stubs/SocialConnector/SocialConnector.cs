@@ -1,15 +1,8 @@
-// Stand-in for the SocialConnector plugin (the native share sheet): it keeps what it was asked to share.
+// Stand-in for the SocialConnector plugin (the native share sheet): it accepts calls.
 namespace SocialConnector
 {
 	public class SocialConnector
 	{
-		public static string LastText, LastUrl, LastTextureUrl;
-
-		public static void Share(string text, string url, string textureUrl)
-		{
-			LastText = text;
-			LastUrl = url;
-			LastTextureUrl = textureUrl;
-		}
+		public static void Share(string text, string url, string textureUrl) { }
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the app store that Unity IAP talks to. It knows the products it was given and
-// answers every purchase unpaid (PaymentDeclined); only a test's own call to PayNextPurchase makes
-// the next purchase succeed.
+// answers every purchase unpaid (PaymentDeclined).
 using System;
 using System.Collections.Generic;
 
@@ -9,8 +8,6 @@ namespace UnityEngine.Purchasing
 	public static class Store
 	{
 		static HashSet<string> products = new HashSet<string>();
-		static bool payNext;
-		static int transactions;
 
 		public static bool IsInitialized { get; private set; }
 
@@ -18,12 +15,6 @@ namespace UnityEngine.Purchasing
 		{
 			products = new HashSet<string>(productIds);
 			IsInitialized = true;
-		}
-
-		/// <summary>Test use only: the next purchase of a known product is paid.</summary>
-		public static void PayNextPurchase()
-		{
-			payNext = true;
 		}
 
 		/// <summary>
@@ -39,15 +30,9 @@ namespace UnityEngine.Purchasing
 			{
 				done(null, null, PurchaseFailureReason.ProductUnavailable);
 			}
-			else if (!payNext)
-			{
-				done(null, null, PurchaseFailureReason.PaymentDeclined);
-			}
 			else
 			{
-				payNext = false;
-				var transactionId = "T" + (++transactions);
-				done(transactionId, "{\"Store\":\"StandIn\",\"TransactionID\":\"" + transactionId + "\",\"Payload\":\"" + payload + "\"}", null);
+				done(null, null, PurchaseFailureReason.PaymentDeclined);
 			}
 		}
 	}

@@ -28,7 +28,6 @@ namespace UnityEngine
 		// Active as a prefab's part, too (GetComponentsInChildren on a prefab sees its active parts).
 		bool activeInTree => m_active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInTree);
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 
 		public void SetActive(bool value)
 		{
@@ -214,7 +213,7 @@ namespace UnityEngine
 		// Copy for Instantiate: the same tree with new objects; map holds original -> copy for every object.
 		internal GameObject CopyTree(Dictionary<object, object> map)
 		{
-			var copy = new GameObject(name) { tag = tag, layer = layer, m_active = m_active };
+			var copy = new GameObject(name) { tag = tag, m_active = m_active };
 			map[this] = copy;
 			if (transform is RectTransform) copy.UseRectTransform();
 			copy.transform.CopyFrom(transform);

@@ -24,33 +24,28 @@ namespace UnityEngine
 
 	public class Input
 	{
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pressed = new HashSet<KeyCode>(), released = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), released = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get; set; }
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static Touch[] touches { get; set; } = new Touch[0];
 		public static int touchCount => touches.Length;
 
-		public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => released.Contains(key);
 		public static bool GetMouseButton(int button) => held.Contains(Mouse(button));
 		public static bool GetMouseButtonUp(int button) => released.Contains(Mouse(button));
 
 		static KeyCode Mouse(int button) => (KeyCode)(323 + button);
 
-		// For the host: a key goes down or up; GetKeyDown/GetKeyUp see it during the next frame.
+		// For the host: a key goes down or up; GetKeyUp sees it during the next frame.
 		public static void SetKey(KeyCode key, bool down)
 		{
-			if (down && held.Add(key)) pressed.Add(key);
+			if (down) held.Add(key);
 			if (!down && held.Remove(key)) released.Add(key);
 		}
 
-		// For the host: a mouse button (0 = left) goes down or up, seen like a key.
-		public static void SetMouseButton(int button, bool down) => SetKey(Mouse(button), down);
-
 		internal static void EndFrame()
 		{
-			pressed.Clear();
 			released.Clear();
 		}
 

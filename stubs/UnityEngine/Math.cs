@@ -84,15 +84,6 @@ namespace UnityEngine
 	}
 
 	[Serializable]
-	public struct Vector4
-	{
-		public float x;
-		public float y;
-		public float z;
-		public float w;
-	}
-
-	[Serializable]
 	public struct Quaternion
 	{
 		public float x;
@@ -174,15 +165,6 @@ namespace UnityEngine
 		public static Color white => new Color(1f, 1f, 1f, 1f);
 		public static Color red => new Color(1f, 0f, 0f, 1f);
 		public static Color clear => new Color(0f, 0f, 0f, 0f);
-	}
-
-	[Serializable]
-	public struct Color32
-	{
-		public byte r;
-		public byte g;
-		public byte b;
-		public byte a;
 	}
 
 	[Serializable]

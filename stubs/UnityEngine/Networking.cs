@@ -19,8 +19,6 @@ namespace UnityEngine.Networking
 		readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 		volatile bool done;
 
-		public UnityWebRequest() : this(null, "GET") { }
-		public UnityWebRequest(string url) : this(url, "GET") { }
 		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 		public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
 		{
@@ -29,15 +27,9 @@ namespace UnityEngine.Networking
 		}
 
 		public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null);
-		public static UnityWebRequest Post(string uri, string postData)
-		{
-			var up = new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")) { contentType = "application/x-www-form-urlencoded" };
-			return new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), up);
-		}
 
 		public string url { get; set; }
 		public string method { get; set; }
-		public int timeout { get; set; }
 		public DownloadHandler downloadHandler { get; set; }
 		public UploadHandler uploadHandler { get; set; }
 
@@ -53,15 +45,15 @@ namespace UnityEngine.Networking
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
-			var op = new UnityWebRequestAsyncOperation { webRequest = this };
+			var op = new UnityWebRequestAsyncOperation();
 			Interlocked.Increment(ref inFlightCount);
 			Task.Run(async () =>
 			{
 				try { await Send(); }
-				catch (Exception ex)
+				catch (Exception)
 				{
 					result = Result.ConnectionError;
-					error = ex is OperationCanceledException ? "Request timeout" : "Cannot connect to destination host";
+					error = "Cannot connect to destination host";
 				}
 				finally
 				{
@@ -79,7 +71,6 @@ namespace UnityEngine.Networking
 			if (uploadHandler?.data != null)
 			{
 				request.Content = new ByteArrayContent(uploadHandler.data);
-				if (uploadHandler.contentType != null) request.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType);
 			}
 			foreach (var h in headers)
 				if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
@@ -87,10 +78,8 @@ namespace UnityEngine.Networking
 					request.Content.Headers.Remove(h.Key);
 					request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 				}
-			using var cts = new CancellationTokenSource();
-			if (timeout > 0) cts.CancelAfter(TimeSpan.FromSeconds(timeout));
-			using var response = await client.SendAsync(request, cts.Token);
-			var body = await response.Content.ReadAsByteArrayAsync(cts.Token);
+			using var response = await client.SendAsync(request);
+			var body = await response.Content.ReadAsByteArrayAsync();
 			responseCode = (long)response.StatusCode;
 			if (downloadHandler != null) downloadHandler.data = body;
 			if (responseCode >= 400)
@@ -104,15 +93,11 @@ namespace UnityEngine.Networking
 		public void Dispose() { }
 	}
 
-	public class UnityWebRequestAsyncOperation : AsyncOperation
-	{
-		public UnityWebRequest webRequest { get; internal set; }
-	}
+	public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
 	public class UploadHandler
 	{
 		public byte[] data { get; protected set; }
-		public string contentType { get; set; }
 	}
 
 	public class UploadHandlerRaw : UploadHandler

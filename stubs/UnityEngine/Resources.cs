@@ -2,17 +2,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Newtonsoft.Json;
 
 namespace UnityEngine
 {
 	public class Resources
 	{
-		// Where Load looks for "<path>.json|.txt|.bytes|.csv".
+		// Where Load looks for "<path>.json|.txt|.bytes".
 		public static string Folder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-		static readonly string[] extensions = { ".json", ".txt", ".bytes", ".csv" };
+		static readonly string[] extensions = { ".json", ".txt", ".bytes" };
 
 		static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
 
@@ -59,7 +58,6 @@ namespace UnityEngine
 		}
 
 		public bool Contains(string name) => assets != null && assets.ContainsKey(name);
-		public string[] GetAllAssetNames() => assets?.Keys.ToArray() ?? new string[0];
 
 		public T LoadAsset<T>(string name)
 		{

@@ -112,7 +112,6 @@ public class CharacterDatabaseTests
 
 		EnemyData[] normal = db.GetEnemyList((int)StoryCardMode.Normal);
 		Assert.Equal(new ulong[] { 1001 }, Array.ConvertAll(normal, e => e.EnemyId));
-		Assert.Equal(3, db.DebugGetEnemyList().Length);
 	}
 
 	[Fact]

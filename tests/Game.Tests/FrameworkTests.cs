@@ -11,16 +11,9 @@ using Xunit;
 
 public class FrameworkTests
 {
-	// The first scene's cameras, found by tag when the engine starts; the engine comes up with the scene.
 	static void StartEngine(string scene)
 	{
 		TestServer.Start();
-		StartEngineAgain(scene);
-	}
-
-	// A new start on the same server and persistent data.
-	static void StartEngineAgain(string scene)
-	{
 		TestServer.StartScene(scene);
 	}
 
@@ -51,8 +44,6 @@ public class FrameworkTests
 	public void SettingsAreSavedEncryptedAndLoadedBack()
 	{
 		Host.Reset();
-		Application.persistentDataPath = Directory.CreateTempSubdirectory("framework-").FullName;
-		EngineSingleton<AppClient>.CreateInstance();
 		string dir = Directory.CreateTempSubdirectory("framework-").FullName;
 		Application.persistentDataPath = dir;
 		// Access data kept from before the options existed gives the UUID, and is removed.
@@ -224,7 +215,7 @@ public class FrameworkTests
 		string path = Application.persistentDataPath;
 		Host.Reset();
 		Application.persistentDataPath = path;
-		StartEngineAgain("HomeScene");
+		TestServer.StartScene("HomeScene");
 		Assert.True(Host.RunUntil(() => ResourceManager.IsMasterDataReady));
 		Assert.True(AssetBundleManager.IsReady);
 		Assert.Equal("Thank you for playing.", ResourceManager.LoadAsset<TextAsset>("TitleNotice").text);

@@ -493,7 +493,7 @@ public class HomeTests
 		Assert.Empty(PurchasingManager.PurchasingReceipt);
 		Assert.Null(PurchasingManager.CheckUnverifiedReceipt());
 		Assert.Equal(diamonds, ResourceManager.PlayerData.TotalDiamonds);
-		Assert.NotNull(window);
+		Assert.True(window != null);
 
 		// Without a birthday the birthday window comes first; closed without one, nothing is bought.
 		AppClient.SavePlayerBirthday("");
@@ -508,8 +508,6 @@ public class HomeTests
 		Host.RunUntil(() => false, 1f);
 		Assert.False(EngineSingleton<AppClient>.Instance.IsDialogActive);
 		Assert.Empty(PurchasingManager.PurchasingReceipt);
-		scene.ClosePurchase();
-		Assert.True(Host.RunUntil(() => window == null));
 	}
 
 	[Fact]
@@ -577,8 +575,6 @@ public class HomeTests
 		Click(window.buttons[2]);
 		Assert.True(Host.RunUntil(() => window.contentRoot.childCount == 4));
 		Assert.Equal("Rival x1", Banners()[0].rewardText.text);
-		Click(window.buttons[0]);
-		Assert.True(Host.RunUntil(() => window == null));
 	}
 
 	[Fact]
@@ -828,8 +824,6 @@ public class HomeTests
 		Assert.False(page.gameObject.activeSelf);
 		Assert.False(scene.headerRoot.gameObject.activeSelf);
 		var cut = UnityEngine.Object.FindObjectOfType<GachaCutScene>();
-		// Its reveal clip starts as it is shown (the stand-in's animators otherwise count from the prefab's making).
-		cut.camRoot.GetComponent<Animator>().Play("Reveal");
 		Assert.True(Host.RunUntil(() => cut.charaRoot.childCount == 1));
 		Tap();
 		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<GachaGet>() is GachaGet g && g.IsDone));

@@ -45,13 +45,7 @@ public class PuzzleTests
 	}
 
 	// What the game keeps as a prefab asset: built asleep, then copied awake by Instantiate.
-	static GameObject Prefab(string name, Action<GameObject> build = null)
-	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		build?.Invoke(go);
-		return Host.MakePrefab(go);
-	}
+	static GameObject Prefab(string name, Action<GameObject> build = null) => HomeTests.Template(name, build);
 
 	static T Prefab<T>(string name, Action<T> build = null) where T : Component
 	{

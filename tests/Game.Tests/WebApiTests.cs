@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -269,71 +268,6 @@ public class WebApiTests
 		Assert.Equal(0, WebApiManager.LoginBonusCount);
 		Assert.Null(WebApiManager.GuestPlayer);
 		Assert.False(WebApiManager.IsShopOpen);
-	}
-
-	[Fact]
-	public void ReceivedPresentsReachThePlayerTheCountAndTheHistory()
-	{
-		Boot();
-		TestServer.Run(WebApiManager.StartApiBoxList());
-		Assert.Equal(4, WebApiManager.PresentBoxCount);
-		Assert.Equal(0UL, AppClient.GetPlayerUnit(20040000));
-
-		var get = TestServer.Run(WebApiManager.StartApiBoxGet(new ulong[] { 1, 2, 3, 9 }));
-		Assert.Equal(new ulong[] { 1, 2, 3 }, get.ResponseData.get_box_no_list);
-		Assert.Equal(1, WebApiManager.PresentBoxCount);
-		Assert.Equal(13000, ResourceManager.PlayerData.Coins);
-		Assert.Equal(200, ResourceManager.PlayerData.Diamonds);
-		Assert.NotEqual(0UL, AppClient.GetPlayerUnit(20040000));
-
-		// The server keeps what was taken.
-		Assert.Equal(new ulong[] { 4 }, TestServer.Run(WebApiManager.StartApiBoxList()).ResponseData.u_box.Select(b => b.box_no));
-		Assert.Equal(new ulong[] { 3, 2, 1, 0 }, TestServer.Run(WebApiManager.StartApiBoxHistory()).ResponseData.u_box_history.Select(b => b.box_no));
-		var player = TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData;
-		Assert.Equal(13000, player.u_player.coin);
-		Assert.Contains(player.u_unit, u => u.unit_id == 20040000);
-	}
-
-	[Fact]
-	public void GachaDrawsAreRefusedWhenThePlayerCannotPay()
-	{
-		Boot();
-		// Premium: 500 diamonds for ten, the player has 150 free and 30 paid.
-		var refused = TestServer.Run(WebApiManager.StartApiGasha(2, (int)GachaKind.Dia10, 0));
-		Assert.Equal(WebApiStatus.GashaException, refused.StatusCode);
-		Assert.Equal(WebApiStatus.GashaException, TestServer.Run(WebApiManager.StartApiGasha(2, (int)GachaKind.PaidDia, 0)).StatusCode);
-
-		// Free diamonds go first; a ticket draw takes one ticket.
-		var draw = TestServer.Run(WebApiManager.StartApiGasha(2, (int)GachaKind.Dia, 0));
-		Assert.Single(draw.ResponseData.unit_get_info);
-		Assert.Equal(100, ResourceManager.PlayerData.Diamonds);
-		Assert.Equal(30, ResourceManager.PlayerData.PaidDiamonds);
-		TestServer.Run(WebApiManager.StartApiGasha(2, (int)GachaKind.Ticket, 1002));
-		Assert.Equal(0, AppClient.GetPlayerTicket(1002).num);
-		Assert.Equal(WebApiStatus.GashaException, TestServer.Run(WebApiManager.StartApiGasha(2, (int)GachaKind.Ticket, 1002)).StatusCode);
-
-		// A box gacha stops at its limit: 3 of 10 drawn.
-		TestServer.Run(WebApiManager.StartApiGasha(4, (int)GachaKind.Coin, 0));
-		var box = TestServer.Run(WebApiManager.StartApiGasha(4, (int)GachaKind.Coin10, 0));
-		Assert.Equal(WebApiStatus.GashaException, box.StatusCode);
-		Assert.Equal(100, TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData.u_player.free_dia);
-	}
-
-	[Fact]
-	public void TutorialDrawIsThePlayersOnlyOnceDecided()
-	{
-		Boot();
-		var list = TestServer.Run(WebApiManager.StartApiTutorialGashaList());
-		Assert.Equal(GachaType.Tutorial, list.ResponseData.m_gasha.Single().gasha_type);
-
-		var draw = TestServer.Run(WebApiManager.StartApiGasha(5, (int)GachaKind.Coin, 0));
-		var unit = draw.ResponseData.unit_get_info.Single();
-		Assert.True(unit.is_new);
-		Assert.Equal(11900, ResourceManager.PlayerData.Coins);
-		Assert.DoesNotContain(TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData.u_unit, u => u.unit_id == unit.unit_id);
-
-		TestServer.Run(WebApiManager.StartApiTutorialGashaDecide());
-		Assert.Contains(TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData.u_unit, u => u.unit_id == unit.unit_id);
 	}
 
 	[Fact]

@@ -74,10 +74,6 @@ public class CharacterDetail : MonoBehaviour
 	public void SetSelected(ulong unit_id)
 	{
 		var unitInfo = ResourceManager.CharacterDatabase.GetUnitData(unit_id);
-		if (unitInfo == null)
-		{
-			return;
-		}
 		Id = unit_id;
 		nameText.text = unitInfo.CharacterName;
 		levelText.text = string.Format("{0}/{1}", unitInfo.variant.Level, unitInfo.variant.MaxLevel);

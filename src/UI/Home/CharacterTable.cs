@@ -24,7 +24,6 @@ public class CharacterTable : MonoBehaviour
 	List<GameObject> pages = new List<GameObject>();
 	List<CharacterIcon> icons = new List<CharacterIcon>();
 	FlickCtl flickCtl;
-	bool pressed;
 
 	public ulong CurrentId { get; private set; }
 	public CharacterIcon SelectedIcon { get; private set; }
@@ -110,7 +109,6 @@ public class CharacterTable : MonoBehaviour
 			flickCtl.Cancel();
 			listRoot.localPosition = flickCtl.Offset;
 		}
-		pressed = false;
 		if (chrSelect != null && chrSelect.chrFolder.gameObject.activeSelf)
 		{
 			chrSelect.chrFolder.Close();
@@ -142,7 +140,6 @@ public class CharacterTable : MonoBehaviour
 
 	public void OnPointerDown(BaseEventData eventData, ulong unit_id, bool isFolder)
 	{
-		pressed = true;
 		if (flickCtl != null)
 		{
 			flickCtl.OnPointerDown(eventData);
@@ -151,12 +148,11 @@ public class CharacterTable : MonoBehaviour
 
 	public void OnPointerUp(BaseEventData eventData)
 	{
-		pressed = false;
+		// FlickCtl ends the flick itself on release.
 	}
 
 	public void OnEndDrag()
 	{
-		pressed = false;
 	}
 
 	/// <summary>

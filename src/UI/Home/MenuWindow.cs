@@ -39,6 +39,8 @@ namespace UI.Home
 		public bool IsOpenInputWindow { get { return inputWindow.IsShowing; } }
 
 		Menu id;
+		bool inputCancelled;
+
 		public Menu Id
 		{
 			get { return id; }
@@ -89,8 +91,6 @@ namespace UI.Home
 			yield return new WaitUntil(() => anim.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f);
 			Destroy(gameObject);
 		}
-
-		bool inputCancelled;
 
 		/// <summary>
 		/// The name input closes itself on OK with a valid name, which is then saved.

@@ -30,6 +30,7 @@ public class UnlockWindow : MonoBehaviour
 	UnitInfo unitInfo;
 	int coin;
 	int nextMaxLevel;
+	bool closing;
 
 	void Start()
 	{
@@ -46,7 +47,7 @@ public class UnlockWindow : MonoBehaviour
 		unitInfo = charaDb.GetUnitData(unit_id);
 		var maxLevel = unitInfo.variant.MaxLevel;
 		coin = (int)charaDb.GetCharacterExpDataByLevel(maxLevel).Coin;
-		nextMaxLevel = GetNextMaxLevel(maxLevel);
+		nextMaxLevel = getNextMaxLevel(maxLevel);
 
 		var coins = ResourceManager.PlayerData.Coins;
 		desc.text = string.Format(ResourceManager.TextDatabase.GetCommonText("UnlockMaxLevel"), unitInfo.CharacterName, coin);
@@ -63,7 +64,7 @@ public class UnlockWindow : MonoBehaviour
 	/// <summary>
 	/// The next level above maxLevel whose row asks a fee, or the final level when none does.
 	/// </summary>
-	public static int GetNextMaxLevel(int maxLevel)
+	static int getNextMaxLevel(int maxLevel)
 	{
 		var charaDb = ResourceManager.CharacterDatabase;
 		var final = charaDb.GetCharacterFinalMaxLevel();
@@ -102,8 +103,6 @@ public class UnlockWindow : MonoBehaviour
 		}
 		StartCoroutine(close(ok ? WindowResult.OK : WindowResult.CANCEL));
 	}
-
-	bool closing;
 
 	/// <summary>
 	/// Result is set once the closing clip has played; the caller then destroys the window.

@@ -1,1 +1,0 @@
-// Stand-in for the Unity engine: plain declarations that other areas needed and that fit no file above.
