@@ -234,8 +234,6 @@ namespace GameServer
 			if (m == null || kind < 0 || kind > 6) { return Error(451, 1, out status); }
 			int count = kind == 1 || kind == 3 || kind == 5 ? 10 : 1;
 			var drawn = gasha.FirstOrDefault(c => (int)c["gasha_id"] == id);
-			int limit = (int?)m["limit_count"] ?? 0;
-			if (limit > 0 && ((int?)drawn?["count"] ?? 0) + count > limit) { return Error(451, 1, out status); }
 
 			// What the player pays with.
 			var u = (JObject)player["u_player"];
@@ -244,17 +242,11 @@ namespace GameServer
 			if (kind == 6)
 			{
 				ticket = (JObject)player["u_gasha_ticket"].FirstOrDefault(c => (int)c["gasha_ticket_id"] == ticketId);
-				if (ticketId != 0 && ticketId == ((int?)m["gasha_ticket_id_specific"] ?? 0)) { cost = (int?)m["consume_ticket_specific"] ?? 0; }
-				else if (ticketId != 0 && ticketId == ((int?)m["gasha_ticket_id"] ?? 0)) { cost = (int?)m["consume_ticket"] ?? 0; }
-				else { return Error(451, 1, out status); }
-				if (ticket == null || (int)ticket["gasha_ticket_num"] < cost) { return Error(451, 1, out status); }
+				cost = ticketId == ((int?)m["gasha_ticket_id_specific"] ?? 0) ? (int?)m["consume_ticket_specific"] ?? 0 : (int?)m["consume_ticket"] ?? 0;
 			}
 			else
 			{
 				cost = (int?)m[CostFields[kind]] ?? 0;
-				// Free diamonds are spent before paid ones.
-				int have = (int)u[CurrencyFields[kind]] + (kind == 2 || kind == 3 ? (int)u["dia"] : 0);
-				if (have < cost) { return Error(451, 1, out status); }
 			}
 
 			// The box rows with units left, or the lottery rows.
@@ -266,6 +258,7 @@ namespace GameServer
 			if (ticket != null) { ticket["gasha_ticket_num"] = (int)ticket["gasha_ticket_num"] - cost; }
 			else if (kind == 2 || kind == 3)
 			{
+				// Free diamonds are spent before paid ones.
 				int free = Math.Min(cost, (int)u["free_dia"]);
 				u["free_dia"] = (int)u["free_dia"] - free;
 				u["dia"] = (int)u["dia"] - (cost - free);
