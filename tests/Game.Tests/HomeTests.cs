@@ -95,10 +95,13 @@ public class HomeTests
 			go.AddComponent<Canvas>();
 			Obj("Root", go.transform);
 			var d = go.AddComponent<CommonDialog>();
+			d.descText = Text("Desc", go.transform);
 			d.buttonRoot = new Transform[2];
 			d.button = new Button[6];
 			for (int i = 0; i < 2; i++) d.buttonRoot[i] = Obj("Root" + i, go.transform).transform;
 			for (int i = 0; i < 6; i++) d.button[i] = Btn("Button" + i, Obj("ButtonParent" + i, go.transform).transform);
+			d.buttonText = Enumerable.Range(0, 3).Select(i => Text("ButtonText" + i, go.transform)).ToArray();
+			d.buttonAnim = Enumerable.Range(0, 3).Select(i => Anim("ButtonAnim" + i, go.transform)).ToArray();
 		});
 	}
 
@@ -197,6 +200,12 @@ public class HomeTests
 			w.closeButton = Btn("Close", go.transform);
 		});
 		Prefab("Other", go => go.AddComponent<Other>());
+		Prefab("CharacterListIcon", go =>
+		{
+			var icon = go.AddComponent<CharacterIcon>();
+			icon.image = Add<Image>("Image", go.transform);
+			icon.tag = new GameObject[0];
+		});
 	}
 
 	static HomeScene BuildScene()
@@ -349,6 +358,41 @@ public class HomeTests
 		Assert.True(room.IsOwnerChanged());
 		room.SaveOwner();
 		Assert.False(room.IsOwnerChanged());
+	}
+
+	[Fact]
+	public void ARoomsOwnerIsChosenFromTheCharacterListAndKept()
+	{
+		BootToMansion();
+		Prefab("CharacterList", go =>
+		{
+			var change = go.AddComponent<CharacterChange>();
+			change.listRoot = Obj("List", go.transform).transform;
+			change.arrowButton = new[] { Add<ButtonEx>("Left", go.transform), Add<ButtonEx>("Right", go.transform) };
+		});
+		Prefab("CharacterListArea", go => go.AddComponent<CharacterListPanel>().iconRoots = Enumerable.Range(0, 10).Select(i => Obj("Slot" + i, go.transform).transform).ToArray());
+		Assert.True(Host.RunUntil(() => MansionScene.Instance.IsRoomsReady));
+		var room = MansionScene.Instance.FindRoom(101);
+		scene.MansionUI.Zoom(room);
+		Assert.True(Host.RunUntil(() => scene.IsActiveHelp));
+		Click(UnityEngine.Object.FindObjectOfType<UI.TutorialPopup>().closeButton);
+		Assert.True(Host.RunUntil(() => !scene.IsActiveHelp && !scene.MansionUI.IsBusy));
+
+		// The list shows an icon per unit, and its help the first time, once the icons are loaded.
+		Click(scene.footerRoot.Find("UIFooter/CharaChangeButton").GetComponent<Button>());
+		Assert.True(Host.RunUntil(() => scene.IsActiveHelp));
+		var icons = UnityEngine.Object.FindObjectsOfType<CharacterIcon>();
+		Assert.Equal(AppClient.GetPlayerUnitAll().OrderBy(id => id), icons.Select(i => i.Id).OrderBy(id => id));
+		Click(UnityEngine.Object.FindObjectOfType<UI.TutorialPopup>().closeButton);
+		Assert.True(Host.RunUntil(() => !scene.IsActiveHelp));
+
+		// A tapped icon's unit moves in; Place keeps it.
+		icons.First(i => i.Id == 10010000UL).OnPointerClick(new PointerEventData());
+		Assert.True(Host.RunUntil(() => room.Owner != null && room.Owner.Id == 10010000UL && !scene.IsFrameAnimClosing));
+		Click(scene.footerRoot.Find("UIFooter/PlaceButton").GetComponent<Button>());
+		Assert.True(Host.RunUntil(() => !scene.IsSubWindow));
+		Assert.False(room.IsOwnerChanged());
+		Assert.Equal(10010000UL, AppClient.GetCharacterRoom(101).Id);
 	}
 
 	[Fact]
@@ -664,6 +708,8 @@ public class HomeTests
 		Assert.Equal("Friend", profile.nameText.text);
 		Assert.True(profile.buttons[(int)ProfileButtonId.search].gameObject.activeSelf);
 		Assert.False(profile.buttons[(int)ProfileButtonId.friendRoom].gameObject.activeSelf);
+		// The shown search button names the action, as the hidden follow button does.
+		Assert.Equal("Unfollow", profile.buttons[(int)ProfileButtonId.search].GetComponentInChildren<TextMeshProUGUI>().text);
 	}
 
 	[Fact]
@@ -797,6 +843,8 @@ public class HomeTests
 	{
 		BootToMansion();
 		RegisterGacha();
+		// The premium ticket is spent first, so that its gacha offers paid draws.
+		TestServer.Run(WebApiManager.StartApiGasha(2, (int)GachaKind.Ticket, 1002));
 		var units = AppClient.GetPlayerUnitAll();
 		Click(scene.footerRoot.Find("UIFooter/GachaButton").GetComponent<Button>());
 		Assert.True(Host.RunUntil(() => scene.CurrentId == UI.Home.PageId.CharacterGacha && IsIdle));
@@ -839,6 +887,13 @@ public class HomeTests
 		var drawn = AppClient.GetPlayerUnitAll().Except(units).ToArray();
 		Assert.True(drawn.Length == 1 || AppClient.GetPlayerUnit(10050000) != 0);
 		Assert.All(drawn, id => Assert.Contains(id, new[] { 10050000UL, 20040000UL }));
+
+		// Too few paid diamonds for a paid draw (30 held, 50 asked, 150 free beside them) offer the shop with the real shortfall.
+		Assert.True(Host.RunUntil(() => ResourceManager.GachaDatabase.GetGacha(2).BannerTexture != null));
+		Click(banners[1].btnBuy[2].btn);
+		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<CommonDialog>() != null));
+		Assert.Equal("You need 20 more diamonds.", UnityEngine.Object.FindObjectOfType<CommonDialog>().descText.text);
+		AnswerDialog(0);
 	}
 
 	[Fact]

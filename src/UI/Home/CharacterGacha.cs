@@ -158,7 +158,8 @@ namespace UI.Home
 			bool dia = kind.kind == GachaKind.Dia || kind.kind == GachaKind.Dia10 || kind.IsPaidDia;
 			if (dia && have < kind.num)
 			{
-				yield return HomeScene.Instance.OpenPurchaseWindow(kind.num);
+				// The shop counts the shortfall against all diamonds.
+				yield return HomeScene.Instance.OpenPurchaseWindow(kind.num - have + playerData.TotalDiamonds);
 				IsBusy = false;
 				yield break;
 			}

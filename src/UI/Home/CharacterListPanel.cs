@@ -15,6 +15,10 @@ public class CharacterListPanel : MonoBehaviour
 	public bool IsReady { get; private set; }
 
 	List<CharacterIcon> icons = new List<CharacterIcon>();
+	CharacterChange chrChange;
+	ulong[][] list;
+	string iconName;
+	MansionRoom room;
 	CharacterRoom[] chrRooms;
 
 	public void SetActive(bool active)
@@ -26,8 +30,30 @@ public class CharacterListPanel : MonoBehaviour
 	/// <param name="iconName">Icon prefab loaded by HomeScene.</param>
 	public void Setup(CharacterChange chrChange, ulong[][] list, string iconName, MansionRoom room, CharacterRoom[] chrRooms)
 	{
+		this.chrChange = chrChange;
+		this.list = list;
+		this.iconName = iconName;
+		this.room = room;
 		this.chrRooms = chrRooms;
 		IsReady = false;
+		if (isActiveAndEnabled)
+		{
+			StopAllCoroutines();
+			StartCoroutine(loadIcons());
+		}
+	}
+
+	// The icons load while the page is shown: switching a page off stops its loads, so a page not yet ready loads again when shown.
+	void OnEnable()
+	{
+		if (list != null && !IsReady)
+		{
+			StartCoroutine(loadIcons());
+		}
+	}
+
+	IEnumerator loadIcons()
+	{
 		for (int i = 0; i < icons.Count; i++)
 		{
 			Destroy(icons[i].gameObject);
@@ -43,11 +69,6 @@ public class CharacterListPanel : MonoBehaviour
 			coLoad.Add(StartCoroutine(icon.Setup(chrChange, list[i][0], list[i].Length > 1, room.OwnerId, chrRooms)));
 			icon.ActivateGuestTag(list[i][0] == room.GuestId && room.GuestId != 0);
 		}
-		StartCoroutine(waitReady(coLoad));
-	}
-
-	IEnumerator waitReady(List<Coroutine> coLoad)
-	{
 		for (int i = 0; i < coLoad.Count; i++)
 		{
 			yield return coLoad[i];

@@ -162,7 +162,7 @@ namespace UI.Home
             var text = textDb.GetCommonText(friend.is_follow ? "FriendFollowClear" : "FriendFollowSet");
             // The follow button's label is set even when that button is hidden, so it matches if
             // the window is set up again.
-            buttons[(int)ProfileButtonId.setDelFollow].GetComponentInChildren<TextMeshProUGUI>().text = text;
+            buttons[(int)ProfileButtonId.setDelFollow].GetComponentInChildren<TextMeshProUGUI>(true).text = text;
             buttonText.text = text;
         }
 
