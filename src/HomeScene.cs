@@ -413,6 +413,7 @@ public class HomeScene : SceneBase
         this.lastSceneName = Engine.SceneName;
 
         var coLoad = new List<Coroutine>();
+        coLoad.Add(base.StartCoroutine(ResourceManager.Instance.CoSetupBuiltIn(false)));
 
         // Change Scene FadeObject
         this.fadeEx = GameObject.Instantiate<GameObject>(fadeExPrefab);

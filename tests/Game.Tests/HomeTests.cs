@@ -338,6 +338,26 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void AfterARetiredBattleHomeFadesInOnTheMansion()
+	{
+		BootToMansion();
+		Assert.True(ResourceManager.IsBuiltInAssetReady);
+
+		// Back from a retired battle: no result page, the mansion behind the battle's black fade.
+		ResourceManager.PlayerData.SetBattleResult(new BattleResultData { IsRetire = true });
+		SceneManager.LoadScene("PuzzleScene");
+		Host.Step();
+		Engine.SetSceneBase(null);
+		SceneManager.LoadScene("HomeScene");
+		Host.Step();
+		RegisterPrefabs();
+		scene = BuildScene();
+		Assert.True(Host.RunUntil(() => IsIdle && UIManager.FadeController.CurrentState == UI.FadeController.EState.None));
+		Assert.False(scene.IsFirstScene);
+		Assert.Equal(UI.Home.PageId.Mansion, scene.CurrentId);
+	}
+
+	[Fact]
 	public void ARoomsOwnerIsChangedWithItsModelAndSaved()
 	{
 		BootToMansion();

@@ -29,6 +29,9 @@ static class TestServer
 		main.AddComponent<MainCamera>();
 		var ui = new GameObject("UiCamera") { tag = Tag.UiCamera };
 		ui.AddComponent<Camera>();
+		// The cameras live on into the next scene, as the player's do.
+		UnityEngine.Object.DontDestroyOnLoad(main);
+		UnityEngine.Object.DontDestroyOnLoad(ui);
 		Engine.Setup();
 	}
 
