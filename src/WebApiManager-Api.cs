@@ -418,6 +418,7 @@ public partial class WebApiManager
 		public int max_combo;
 		public int skill_use_count;
 		public int fever_count;
+		public int rush_coin;
 		public ulong[] unit_id_list;
 		public int[] pop_count_list;
 
@@ -439,6 +440,7 @@ public partial class WebApiManager
 			max_combo = result.MaxCombo,
 			skill_use_count = result.SkillUseCount,
 			fever_count = result.FeverCount,
+			rush_coin = result.RushCoin,
 			unit_id_list = result.CharaIds,
 			pop_count_list = result.CharaPopList,
 		};

@@ -20,7 +20,10 @@ namespace GameServer
 
 		// The player's rows that requests change, kept for the life of this server.
 		JObject player;
-		JArray box, boxHistory, gasha, gashaBox;
+		JArray box, boxHistory, gasha, gashaBox, follows;
+		JObject challenges;
+		// The last PuzzleStart request: the battle that PuzzleResult pays for.
+		JToken battle;
 		// The unit of the last tutorial draw, the player's once decided.
 		ulong tutorialUnit;
 		// Skill exp that a unit the player already has gets when it is given again.
@@ -90,7 +93,12 @@ namespace GameServer
 			else
 			{
 				JObject answer;
-				lock (this) { answer = Answer(path, string.IsNullOrEmpty(body) ? new JObject() : JObject.Parse(body), out status); }
+				// A missing data file or a bad request answers an error status.
+				lock (this)
+				{
+					try { answer = Answer(path, string.IsNullOrEmpty(body) ? new JObject() : JObject.Parse(body), out status); }
+					catch (Exception) { answer = Error(400, 0, out status); }
+				}
 				answer["server_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 				// Banner images are served from here too.
 				foreach (var url in answer.SelectTokens("$..banner_url").OfType<JValue>().Where(v => !((string)v).StartsWith("http")))
@@ -121,7 +129,10 @@ namespace GameServer
 				gasha = (JArray)list["u_gasha"];
 				gashaBox = (JArray)list["u_gasha_box"];
 				duplicateSkillExp = (int)rules["duplicate_skill_exp"];
+				challenges = Stored("ChallengeList");
+				follows = (JArray)Stored("FriendFollowIds")["follow_ids"];
 			}
+			var u = (JObject)player["u_player"];
 			switch (name)
 			{
 				case "Player":
@@ -129,6 +140,7 @@ namespace GameServer
 				case "Date":
 					var date = Stored(name);
 					date["present_box_count"] = box.Count;
+					date["challenge_clear_count"] = challenges["m_challenge"].Concat(challenges["m_challenge_event"]).Count(c => (bool)c["clear_flag"] && !(bool)c["get_flag"]);
 					return date;
 				case "BoxList":
 					return new JObject { ["u_box"] = box.DeepClone() };
@@ -143,6 +155,74 @@ namespace GameServer
 					return gashaList;
 				case "Gasha":
 					return Gasha(request, out status);
+				case "ChallengeList":
+					return (JObject)challenges.DeepClone();
+				case "ChallengeGet":
+					return ChallengeGet(request, out status);
+				case "UnitLevelTicket":
+					return UseTickets(request, "level_ticket", "unit_exp", "LevelTicketExp", out status);
+				case "UnitSkillTicket":
+					return UseTickets(request, "skill_ticket", "skill_exp", "SkillTicketExp", out status);
+				case "ItemPurchase":
+					return ItemPurchase(request, out status);
+				case "PuzzleStart":
+					return PuzzleStart(request, out status);
+				case "PuzzleResult":
+					return PuzzleResult(request);
+				case "BondsEvent":
+					// The client adds the gains that the stored answer reports; the kept player gets them too.
+					var room = player["u_room"].FirstOrDefault(c => (int)c["room_no"] == (int)request["room_id"]);
+					if (room == null || (int)room["bonds_event_id"] == 0) { return Error(457, 1, out status); }
+					room["visit_unit_id"] = 0;
+					room["bonds_event_id"] = 0;
+					var bonds = Stored(name);
+					u["coin"] = (int)u["coin"] + (int)bonds["coin"];
+					AddMansionExp((int)bonds["mansion_exp"]);
+					return bonds;
+				case "FriendFollowIds":
+					return new JObject { ["follow_count"] = follows.Count, ["follow_ids"] = follows.DeepClone() };
+				case "FriendFollowList":
+					return new JObject { ["u_follow"] = Profiles(request["follow_ids"]) };
+				case "FriendFollowerList":
+					return new JObject { ["u_follower"] = Profiles(request["follower_ids"]) };
+				case "FriendSearch":
+				case "FriendRoom":
+				case "FriendFollow":
+				case "FriendUnfollow":
+				case "VisitEvent":
+					return Friend(name, request, out status);
+				// These keep the change and answer the stored empty answer.
+				case "UnitSet":
+					player["u_unit_set"] = new JObject { ["leader_unit_id"] = request["leader_unit_id"], ["sub_unit_id"] = request["sub_unit_id"] };
+					break;
+				case "UnitFavorite":
+					player["u_unit_favorite"] = new JObject { ["unit_id"] = request["unit_id"] };
+					break;
+				case "RoomUnit":
+					foreach (var r in request["rooms"])
+					{
+						var row = player["u_room"].First(c => (int)c["room_no"] == (int)r["Room"]);
+						row["unit_id"] = r["Id"];
+						row["visit_unit_id"] = r["Guest"];
+						row["bonds_event_id"] = r["Event"];
+					}
+					break;
+				case "RoomItem":
+					// The items of a room are kept by the owner's character id.
+					var items = (JArray)player["u_chara_item"];
+					int chara = (int)((ulong)request["owner_id"] / 10000);
+					foreach (var row in items.Where(c => (int)c["chara_id"] == chara).ToList()) { row.Remove(); }
+					foreach (var item in request["items"]) { items.Add(new JObject { ["chara_id"] = chara, ["item_id"] = item }); }
+					break;
+				case "RoomRelease":
+					player["u_room"].First(c => (int)c["room_no"] == (int)request["room_id"])["is_release"] = true;
+					break;
+				case "PlayerBirthday":
+					u["birthday"] = request["birthday"];
+					break;
+				case "TutorialSpot":
+					u["tutorial_spot"] = request["flags"];
+					break;
 				case "TutorialGashaDecide":
 					if (tutorialUnit != 0)
 					{
@@ -187,40 +267,218 @@ namespace GameServer
 			return JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "api", name + ".json")));
 		}
 
-		JArray Master(string name)
+		JToken Master(string name)
 		{
-			return JArray.Parse(File.ReadAllText(Path.Combine(dataDir, "master", name + ".json")));
+			return JToken.Parse(File.ReadAllText(Path.Combine(dataDir, "master", name + ".json")));
+		}
+
+		// The answer with the kept player's row.
+		JObject WithPlayer(JObject answer)
+		{
+			answer["u_player"] = player["u_player"].DeepClone();
+			return answer;
+		}
+
+		// Gives a reward of a RewardTypeId to the player; the rows it adds go into the answer.
+		void Give(int type, int num, ulong misc, JObject answer)
+		{
+			var u = player["u_player"];
+			if (type < RewardFields.Length) { u[RewardFields[type]] = (int)u[RewardFields[type]] + num; }
+			else if (type == 17) { Rows(answer, "u_unit").Add(AddUnit(misc)); }
+			else if (type == 18) { Rows(answer, "u_item").Add(AddItem((int)misc)); }
+			else if (type == 19) { Rows(answer, "u_gasha_ticket").Add(AddTicket((int)misc, num)); }
+		}
+
+		// The added rows are copies, as JArray.Add copies a row that has a parent.
+		static JArray Rows(JObject answer, string name)
+		{
+			return (JArray)(answer[name] ??= new JArray());
 		}
 
 		// Moves the asked boxes to the history and gives their rewards to the player.
 		JObject BoxGet(JObject request)
 		{
-			var u = (JObject)player["u_player"];
+			var answer = new JObject();
 			var got = new JArray();
-			var units = new JArray();
-			var items = new JArray();
-			var tickets = new JArray();
 			foreach (var id in request["box_ids"] as JArray ?? new JArray())
 			{
 				var row = box.FirstOrDefault(c => (ulong)c["box_no"] == (ulong)id);
 				if (row == null) { continue; }
-				int type = (int)row["reward_type"];
-				int num = (int)row["num"];
-				ulong misc = (ulong)row["misc_id"];
-				if (type < RewardFields.Length) { u[RewardFields[type]] = (int)u[RewardFields[type]] + num; }
-				else if (type == 17) { units.Add(AddUnit(misc)); }
-				else if (type == 18) { items.Add(AddItem((int)misc)); }
-				else if (type == 19) { tickets.Add(AddTicket((int)misc, num)); }
+				Give((int)row["reward_type"], (int)row["num"], (ulong)row["misc_id"], answer);
 				box.Remove(row);
 				boxHistory.Insert(0, row);
 				got.Add(row["box_no"]);
 			}
-			var answer = new JObject { ["get_box_no_list"] = got, ["u_player"] = u.DeepClone() };
-			// The added rows are copies, as JArray.Add copies a row that has a parent.
-			if (units.Count > 0) { answer["u_unit"] = units; }
-			if (items.Count > 0) { answer["u_item"] = items; }
-			if (tickets.Count > 0) { answer["u_gasha_ticket"] = tickets; }
+			answer["get_box_no_list"] = got;
+			return WithPlayer(answer);
+		}
+
+		// Gives the rewards of a cleared challenge once.
+		JObject ChallengeGet(JObject request, out int status)
+		{
+			bool isEvent = (bool)request["event_flag"];
+			var row = challenges[isEvent ? "m_challenge_event" : "m_challenge"].FirstOrDefault(c => (int)c[isEvent ? "challenge_event_id" : "challenge_id"] == (int)request["challenge_id"]);
+			if (row == null || !(bool)row["clear_flag"] || (bool)row["get_flag"]) { return Error(458, 1, out status); }
+			row["get_flag"] = true;
+			var answer = new JObject();
+			var ids = new[] { 1, 2, 3 }.Select(i => (int)row["reward_management_id" + i]).ToList();
+			foreach (var reward in Master("m_reward_management").Where(c => ids.Contains((int)c["RewardManagementId"])))
+			{
+				Give((int)reward["RewardType"], (int)reward["Num"], (ulong)reward["MiscId"], answer);
+			}
+			status = 200;
+			return WithPlayer(answer);
+		}
+
+		// Takes num tickets and adds num times the ticket's exp (global settings) to the unit.
+		JObject UseTickets(JObject request, string ticket, string exp, string setting, out int status)
+		{
+			var u = player["u_player"];
+			int num = (int)request["num"];
+			var unit = player["u_unit"].FirstOrDefault(c => (ulong)c["unit_id"] == (ulong)request["unit_id"]);
+			if (unit == null || num < 1 || (int)u[ticket] < num) { return Error(452, 1, out status); }
+			u[ticket] = (int)u[ticket] - num;
+			unit[exp] = (long)unit[exp] + num * (long)Master("m_global_setting")[setting];
+			status = 200;
+			return WithPlayer(new JObject { ["u_unit"] = new JArray(unit) });
+		}
+
+		// Pays for the items in the one currency the shop checks: gold tickets, else silver tickets, else points.
+		JObject ItemPurchase(JObject request, out int status)
+		{
+			var u = player["u_player"];
+			var master = Master("m_item");
+			var bought = request["items"].Select(id => master.FirstOrDefault(c => (int)c["ItemId"] == (int)id)).ToList();
+			var (field, price) = new[] { ("gold_ticket", "Price3"), ("silver_ticket", "Price2"), ("shopping_point", "Price1") }
+				.Select(p => (p.Item1, bought.Sum(c => (int?)c?[p.Item2] ?? 0))).FirstOrDefault(p => p.Item2 > 0);
+			if (bought.Contains(null) || field == null || (int)u[field] < price) { return Error(455, 1, out status); }
+			u[field] = (int)u[field] - price;
+			var answer = WithPlayer(new JObject { ["u_item"] = new JArray(bought.Select(c => AddItem((int)c["ItemId"]))) });
+			// The client counts the mansion exp up itself, so the answer carries the exp before it.
+			AddMansionExp(bought.Sum(c => (int)c["MansionExp"]));
+			status = 200;
 			return answer;
+		}
+
+		// Adds exp to the mansion; its level is the first whose Next is above the exp.
+		void AddMansionExp(int exp)
+		{
+			var u = player["u_player"];
+			u["mansion_exp"] = (long)u["mansion_exp"] + exp;
+			var levels = Master("m_mansion_level");
+			u["mansion_level"] = Math.Min(1 + levels.Count(c => (long)c["Next"] <= (long)u["mansion_exp"]), levels.Count());
+		}
+
+		// A battle takes one stamina (the part over the cap first) and the boosts it uses: a ticket (2) or its price in coins (1).
+		JObject PuzzleStart(JObject request, out int status)
+		{
+			var u = player["u_player"];
+			string stamina = (int)u["stamina_over"] > 0 ? "stamina_over" : "stamina";
+			if ((int)u[stamina] <= 0) { return Error(432, 6, out status); }
+			u[stamina] = (int)u[stamina] - 1;
+			var global = Master("m_global_setting");
+			for (int i = 1; i <= 4; i++)
+			{
+				int boost = (int?)request["boost_type_" + i] ?? 0;
+				if (boost == 2) { u["boost_ticket_" + i] = (int)u["boost_ticket_" + i] - 1; }
+				else if (boost == 1) { u["coin"] = (int)u["coin"] - (int)global["Boost" + i + "Price"]; }
+			}
+			battle = request;
+			status = 200;
+			return WithPlayer(new JObject());
+		}
+
+		// A win pays the rush coins and the started mission's coins, the base points and its exp to the team
+		// (by the leader's, the sub's and the others' multipliers in %), and moves on to the next mission.
+		JObject PuzzleResult(JObject request)
+		{
+			var u = player["u_player"];
+			var answer = new JObject();
+			var cards = Master("m_story_card");
+			var card = battle == null ? null : cards.FirstOrDefault(c => (int)c["StoryCardId"] == (int)battle["story_card_id"]);
+			var missions = card?["MissionIds"]?.ToList() ?? new List<JToken>();
+			int index = missions.FindIndex(c => (int)c["MissionId"] == (int)battle["mission_id"]);
+			battle = null;
+			if (!(bool)request["victory_flag"] || (bool)request["retire_flag"]) { return WithPlayer(answer); }
+			u["coin"] = (int)u["coin"] + ((int?)request["rush_coin"] ?? 0);
+			if (index >= 0)
+			{
+				var mission = missions[index];
+				var global = Master("m_global_setting");
+				u["coin"] = (int)u["coin"] + (int)mission["EnemyCoin"];
+				u["shopping_point"] = (int)u["shopping_point"] + (int)global["BasePoints"];
+				var multipliers = new[] { "LeaderCharaExpMultiplier", "SubCharaExpMultiplier" };
+				var team = request["unit_id_list"]?.Select(c => (ulong)c).ToList() ?? new List<ulong>();
+				for (int i = 0; i < team.Count; i++)
+				{
+					var unit = player["u_unit"].FirstOrDefault(c => (ulong)c["unit_id"] == team[i]);
+					if (unit == null) { continue; }
+					unit["unit_exp"] = (long)unit["unit_exp"] + (long)mission["EnemyExp"] * (int)global[i < 2 ? multipliers[i] : "OtherCharaExpMultiplier"] / 100;
+					Rows(answer, "u_unit").Add(unit);
+				}
+				// The enemy is beaten; next is the card's next mission, else the first of the card after it, else none.
+				var rows = (JArray)player["u_story_card"];
+				var row = rows.FirstOrDefault(c => (int)c["story_card_id"] == (int)card["StoryCardId"] && (int)c["mission_id"] == (int)mission["MissionId"]);
+				if (row == null) { rows.Add(row = new JObject { ["story_card_id"] = card["StoryCardId"], ["mission_id"] = mission["MissionId"], ["mission_clear_flag"] = false, ["progress"] = 0 }); }
+				row["clear_flag"] = true;
+				var next = index + 1 < missions.Count ? card : cards.FirstOrDefault(c => (int)c["PrevId"] == (int)card["StoryCardId"] && c["MissionIds"] != null);
+				var nextMission = next == card ? missions[index + 1] : next?["MissionIds"].First();
+				player["u_story_card_set"] = new JObject { ["story_card_id"] = next?["StoryCardId"] ?? 0, ["mission_id"] = nextMission?["MissionId"] ?? 0 };
+			}
+			answer["u_story_card_set"] = player["u_story_card_set"].DeepClone();
+			return WithPlayer(answer);
+		}
+
+		// The other players in the data, as the client sees them.
+		JArray Profiles(JToken ids)
+		{
+			var asked = ids?.Select(c => (long)c).ToList() ?? new List<long>();
+			return new JArray(Players().Where(c => asked.Contains((long)c["public_id"])).Select(Profile));
+		}
+
+		JToken Players()
+		{
+			return JToken.Parse(File.ReadAllText(Path.Combine(dataDir, "players.json")));
+		}
+
+		JObject Profile(JToken row)
+		{
+			var profile = (JObject)row.DeepClone();
+			profile.Remove("player_room");
+			profile["is_follow"] = follows.Any(c => (long)c == (long)row["public_id"]);
+			return profile;
+		}
+
+		// Answers about one other player by the public id asked; an unknown id is refused.
+		JObject Friend(string name, JObject request, out int status)
+		{
+			long id = (long)request[name == "VisitEvent" ? "visit_public_id" : "public_id"];
+			var row = Players().FirstOrDefault(c => (long)c["public_id"] == id);
+			if (row == null) { return Error(name == "VisitEvent" ? 461 : 460, 1, out status); }
+			status = 200;
+			var followed = follows.FirstOrDefault(c => (long)c == id);
+			switch (name)
+			{
+				case "FriendSearch":
+					return new JObject { ["search_player"] = Profile(row) };
+				case "FriendRoom":
+					return new JObject { ["player_room"] = row["player_room"] };
+				case "FriendFollow":
+					if (followed == null) { follows.Add(id); }
+					return new JObject();
+				case "FriendUnfollow":
+					followed?.Remove();
+					return new JObject();
+			}
+			// A guest's visit gives the reward that the stored answer names.
+			var visit = Stored(name);
+			visit["visit_player"] = Profile(row);
+			visit["visit_player_room"] = row["player_room"];
+			foreach (var reward in Master("m_reward_management").Where(c => (int)c["RewardManagementId"] == (int)visit["reward_management_id"]))
+			{
+				Give((int)reward["RewardType"], (int)reward["Num"], (ulong)reward["MiscId"], visit);
+			}
+			return WithPlayer(visit);
 		}
 
 		// Takes the cost of gasha_kind (a GachaKind) and draws 1 or 10 units from the gasha's lottery or box rows.
@@ -234,6 +492,8 @@ namespace GameServer
 			if (m == null || kind < 0 || kind > 6) { return Error(451, 1, out status); }
 			int count = kind == 1 || kind == 3 || kind == 5 ? 10 : 1;
 			var drawn = gasha.FirstOrDefault(c => (int)c["gasha_id"] == id);
+			int limit = (int?)m["limit_count"] ?? 0;
+			if (limit > 0 && ((int?)drawn?["count"] ?? 0) + count > limit) { return Error(451, 1, out status); }
 
 			// What the player pays with.
 			var u = (JObject)player["u_player"];
@@ -242,11 +502,17 @@ namespace GameServer
 			if (kind == 6)
 			{
 				ticket = (JObject)player["u_gasha_ticket"].FirstOrDefault(c => (int)c["gasha_ticket_id"] == ticketId);
-				cost = ticketId == ((int?)m["gasha_ticket_id_specific"] ?? 0) ? (int?)m["consume_ticket_specific"] ?? 0 : (int?)m["consume_ticket"] ?? 0;
+				if (ticketId != 0 && ticketId == ((int?)m["gasha_ticket_id_specific"] ?? 0)) { cost = (int?)m["consume_ticket_specific"] ?? 0; }
+				else if (ticketId != 0 && ticketId == ((int?)m["gasha_ticket_id"] ?? 0)) { cost = (int?)m["consume_ticket"] ?? 0; }
+				else { return Error(451, 1, out status); }
+				if (ticket == null || (int)ticket["gasha_ticket_num"] < cost) { return Error(451, 1, out status); }
 			}
 			else
 			{
 				cost = (int?)m[CostFields[kind]] ?? 0;
+				// Free diamonds are spent before paid ones.
+				int have = (int)u[CurrencyFields[kind]] + (kind == 2 || kind == 3 ? (int)u["dia"] : 0);
+				if (have < cost) { return Error(451, 1, out status); }
 			}
 
 			// The box rows with units left, or the lottery rows.
@@ -258,7 +524,6 @@ namespace GameServer
 			if (ticket != null) { ticket["gasha_ticket_num"] = (int)ticket["gasha_ticket_num"] - cost; }
 			else if (kind == 2 || kind == 3)
 			{
-				// Free diamonds are spent before paid ones.
 				int free = Math.Min(cost, (int)u["free_dia"]);
 				u["free_dia"] = (int)u["free_dia"] - free;
 				u["dia"] = (int)u["dia"] - (cost - free);
