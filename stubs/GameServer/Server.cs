@@ -399,9 +399,9 @@ namespace GameServer
 			var missions = card?["MissionIds"]?.ToList() ?? new List<JToken>();
 			int index = missions.FindIndex(c => (int)c["MissionId"] == (int)battle["mission_id"]);
 			battle = null;
-			if (!(bool)request["victory_flag"] || (bool)request["retire_flag"]) { return WithPlayer(answer); }
-			u["coin"] = (int)u["coin"] + ((int?)request["rush_coin"] ?? 0);
-			if (index >= 0)
+			bool won = (bool)request["victory_flag"] && !(bool)request["retire_flag"];
+			if (won) { u["coin"] = (int)u["coin"] + ((int?)request["rush_coin"] ?? 0); }
+			if (won && index >= 0)
 			{
 				var mission = missions[index];
 				var global = Master("m_global_setting");
