@@ -412,29 +412,37 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void AFurniturePurchaseGoesThroughTheServerAndRaisesCoinsAndMansionExp()
+	public void AFurniturePurchaseGoesThroughTheServerAndTakesItsPriceAndRaisesMansionExp()
 	{
 		BootToMansion();
 		var player = ResourceManager.PlayerData;
-		Assert.Equal(12000, player.Coins);
+		Assert.Equal(40, player.ShoppingPoint);
 		Assert.Equal(450UL, AppClient.GetMansionExp());
 		Assert.True(Host.RunUntil(() => scene.uiHeader.rank.levelText.text == "3"));
 
-		// As the shop does: the server takes the price, then the item's experience is counted up.
-		var api = TestServer.Run(WebApiManager.StartApiItemPurchase(new[] { 130001 }));
+		// As the shop does: the server takes the price in points and adds the item, then its experience is counted up.
+		var info = ResourceManager.ItemDatabase.GetInfo(100002);
+		var api = TestServer.Run(WebApiManager.StartApiItemPurchase(new[] { 100002 }));
 		Assert.Equal(WebApiStatus.OK, api.StatusCode);
-		Assert.Equal(11500, player.Coins);
-		Assert.Equal(130001, AppClient.GetPlayerItem(130001));
+		Assert.Equal(40 - 30, player.ShoppingPoint);
+		Assert.Equal(100002, AppClient.GetPlayerItem(100002));
+		Assert.Equal(450UL, AppClient.GetMansionExp());
 
 		bool done = false;
-		scene.StartCoroutine(Then(scene.MansionUI.SetMansionExp(200), () => done = true));
+		scene.StartCoroutine(Then(scene.MansionUI.SetMansionExp(info.MansionExp), () => done = true));
 		// Level 4 is reached at 600.
 		AnswerDialog(0);
 		Assert.True(Host.RunUntil(() => done));
-		Assert.Equal(650UL, AppClient.GetMansionExp());
+		Assert.Equal(600UL, AppClient.GetMansionExp());
 		Assert.Equal(4, AppClient.GetMansionLevel());
 		Assert.Equal("4", scene.uiHeader.rank.levelText.text);
 		Assert.False(scene.MansionUI.expTagRoot.gameObject.activeSelf);
+
+		// The server kept the same; a second one is more than the points left.
+		Assert.Equal(WebApiStatus.ItemException, TestServer.Run(WebApiManager.StartApiItemPurchase(new[] { 100002 })).StatusCode);
+		var kept = TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData.u_player;
+		Assert.Equal((10, 600UL, 4), (kept.shopping_point, kept.mansion_exp, kept.mansion_level));
+		Assert.Equal("Player", kept.player_name);
 	}
 
 	static void RegisterPurchaseWindow()
@@ -664,6 +672,17 @@ public class HomeTests
 		Assert.Equal("Friend", profile.nameText.text);
 		Assert.True(profile.buttons[(int)ProfileButtonId.search].gameObject.activeSelf);
 		Assert.False(profile.buttons[(int)ProfileButtonId.friendRoom].gameObject.activeSelf);
+
+		// An unknown id is not found; another player of the data, once followed, is on the next list.
+		Assert.Equal(WebApiStatus.FriendException, TestServer.Run(WebApiManager.StartApiFriendSearch(999L)).StatusCode);
+		Assert.Equal(WebApiStatus.OK, TestServer.Run(WebApiManager.StartApiFriendFollow(345678901234L)).StatusCode);
+		var ids = TestServer.Run(WebApiManager.StartApiFriendFollowIds()).ResponseData.follow_ids;
+		Assert.Equal(new[] { 210987654321L, 345678901234L }, ids);
+		var followed = TestServer.Run(WebApiManager.StartApiFriendFollowList(ids)).ResponseData.u_follow;
+		Assert.Equal(new[] { "Friend", "Neighbour" }, followed.Select(f => f.player_name));
+		Assert.All(followed, f => Assert.True(f.is_follow));
+		TestServer.Run(WebApiManager.StartApiFriendUnfollow(210987654321L));
+		Assert.Equal(new[] { 345678901234L }, TestServer.Run(WebApiManager.StartApiFriendFollowIds()).ResponseData.follow_ids);
 	}
 
 	[Fact]
@@ -710,6 +729,8 @@ public class HomeTests
 		Assert.True(Host.RunUntil(() => window.contentRoot.childCount == 1));
 		var banner = window.contentRoot.GetChild(0).GetComponent<ChallengeBanner>();
 		Assert.Equal("Play 10 battles", banner.descText.text);
+		var challenge = ResourceManager.ChallengeDatabase.GetPermanentChallenges()[0];
+		int coins = ResourceManager.PlayerData.Coins;
 		Assert.True(window.badges[(int)TabType.OVERALL].activeSelf);
 		Click(banner.recvButton);
 		AnswerDialog(2);
@@ -717,6 +738,10 @@ public class HomeTests
 		Assert.False(window.badges[(int)TabType.OVERALL].activeSelf);
 		Assert.Equal(0, WebApiManager.ChallengeClearCount);
 		Assert.True(Host.RunUntil(() => !scene.uiHeader.IsActiveChallengeBadge));
+		// Its reward, 300 coins, is the player's; taken once, it can't be taken again.
+		Assert.Equal(coins + 300, ResourceManager.PlayerData.Coins);
+		Assert.Equal(WebApiStatus.ChallengeException, TestServer.Run(WebApiManager.StartApiChallengeGet(challenge)).StatusCode);
+		Assert.Equal(0, TestServer.Run(WebApiManager.StartApiChallengeList()).ResponseData.m_challenge.Count(c => c.clear_flag && !c.get_flag));
 	}
 
 	static void RegisterGacha()
@@ -806,7 +831,8 @@ public class HomeTests
 		var banners = page.bannerRoot.GetComponentsInChildren<UIGachaBanner>();
 		Assert.Equal(3, banners.Length);
 		Assert.Equal(new[] { 1, 2, 4 }, ResourceManager.GachaDatabase.GetActiveGachaAll().Select(g => g.Id));
-		Assert.True(Host.RunUntil(() => ResourceManager.GachaDatabase.GetGacha(1).BannerTexture != null));
+		// Each gacha has its own banner image, loaded for each banner.
+		Assert.True(Host.RunUntil(() => new[] { 1, 2, 4 }.All(id => ResourceManager.GachaDatabase.GetGacha(id).BannerTexture != null)));
 
 		// The normal gacha is drawn with one of the player's tickets.
 		var buy = banners[0].btnBuy[0];
@@ -924,6 +950,10 @@ public class HomeTests
 		Assert.Equal(470UL, AppClient.GetMansionExp());
 		Assert.Equal(coins + 100, ResourceManager.PlayerData.Coins);
 		Assert.Equal(0UL, AppClient.GetCharacterRoom(102).Guest);
+		// The server has kept the gains and ended the event.
+		var kept = TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData;
+		Assert.Equal((coins + 100, 470UL), (kept.u_player.coin, kept.u_player.mansion_exp));
+		Assert.Equal(0, kept.u_room.Single(r => r.room_no == 102).bonds_event_id);
 	}
 
 	[Fact]

@@ -562,6 +562,12 @@ public class PuzzleTests
 		playerData.SetEnemyID(EnemyId);
 		playerData.SetEnemyLevel(1);
 		playerData.PopulateOtherCharas();
+		// The server's puzzle start, for the first mission, whose enemy this is.
+		var start = WebApiManager.CreateApiPuzzleStart();
+		start.story_card_id = 1;
+		start.mission_id = 101;
+		start.Post();
+		Assert.Equal(WebApiStatus.OK, TestServer.Run(start).StatusCode);
 		Resources.Register("CutIn_Left", CutIn("CutIn_Left").gameObject);
 		var scene = BuildScene(true);
 		var stage = scene.PuzzleStage;
@@ -579,9 +585,10 @@ public class PuzzleTests
 		Assert.True(result.IsVictory);
 		// The boss's life and the enemy's bonus make the score; the server's answer gives the rewards.
 		Assert.Equal(stage.BossPortrait.MaxLife + ResourceManager.CharacterDatabase.GetEnemyData(EnemyId).BonusScore, result.Score);
-		Assert.Equal(600, result.CoinGain);
-		Assert.Equal(5, result.PointGain);
-		Assert.Equal(120uL, result.CharaExpGain[0]);
+		// Mission 101's 50 coins, the 10 base points, and its 10 exp at the leader's 150%.
+		Assert.Equal(50, result.CoinGain);
+		Assert.Equal(10, result.PointGain);
+		Assert.Equal(15uL, result.CharaExpGain[0]);
 
 		// The result page counts the result into the current mission.
 		var db = ResourceManager.StoryCardDatabase;

@@ -63,7 +63,7 @@ public class WebApiTests
 		Assert.True(db.SetupItems(master));
 		Assert.True(db.SetupTicket(master));
 
-		Assert.Equal(5, db.GetCount());
+		Assert.Equal(6, db.GetCount());
 		Assert.Equal(34u, db.GetPlace(110001));
 		Assert.Equal(new[] { 300, 30, 3 }, db.GetInfo(110001).Price);
 		Assert.Equal(ItemCategory.FloorL, db.GetCategory(120001));
@@ -170,7 +170,8 @@ public class WebApiTests
 		Assert.Equal(60f, settings.fBattleTime);
 		Assert.Equal(300, settings.StaminaRecoveryTime);
 		Assert.Equal(new[] { 100, 200, 300, 400 }, settings.Price);
-		Assert.True(settings.IsTutorialEnemy(1002));
+		Assert.True(settings.IsTutorialEnemy(9002));
+		Assert.False(settings.IsTutorialEnemy(1002));
 		Assert.Equal(1, settings.StaminaRecoveryPrice);
 		Assert.Equal(5, settings.StaminaRecoveryAmount);
 	}
@@ -282,24 +283,121 @@ public class WebApiTests
 		Assert.Equal("t-1", PurchasingManager.CheckUnverifiedReceipt().Single().transaction_id);
 	}
 
+	static WebApiManager.ApiPuzzleStart StartBattle(int missionId)
+	{
+		var start = WebApiManager.CreateApiPuzzleStart();
+		start.story_card_id = 1;
+		start.mission_id = missionId;
+		start.Post();
+		return TestServer.Run(start);
+	}
+
 	[Fact]
-	public void BattleResultBringsTheRewardsAndTheNextMission()
+	public void ABattleTakesStaminaAndItsResultPaysTheStartedMissionOnAWin()
 	{
 		Boot();
-		var result = new BattleResultData { IsVictory = true, Score = 5000, CharaIds = new ulong[] { 30010000, 30050000 } };
-		var api = TestServer.Run(WebApiManager.StartApiPuzzleResult(result));
-		Assert.Equal(WebApiStatus.OK, api.StatusCode);
+		var player = ResourceManager.PlayerData;
+		var units = ResourceManager.CharacterDatabase;
+		var team = new ulong[] { 30010000, 30050000, 10010000 };
 
-		Assert.Equal(12600, ResourceManager.PlayerData.Coins);
-		Assert.Equal(45, ResourceManager.PlayerData.ShoppingPoint);
-		Assert.Equal(2620UL, ResourceManager.CharacterDatabase.GetUnitData(30010000).variant.Exp);
+		// A loss pays nothing and stays on the mission.
+		Assert.Equal(WebApiStatus.OK, StartBattle(102).StatusCode);
+		Assert.Equal(9, player.Stamina);
+		var loss = TestServer.Run(WebApiManager.StartApiPuzzleResult(new BattleResultData { IsVictory = false, RushCoin = 40, CharaIds = team }));
+		Assert.Equal(WebApiStatus.OK, loss.StatusCode);
+		Assert.Equal(12000, player.Coins);
+		Assert.Equal(2500UL, units.GetUnitData(30010000).variant.Exp);
+		Assert.Equal(102, WebApiManager.GetPuzzleResultResponse().u_story_card_set.mission_id);
+
+		// A win pays mission 102's coins with the rush coins, the base points, and its exp by the leader's, the sub's and the others' rates.
+		StartBattle(102);
+		Assert.Null(WebApiManager.GetPuzzleResultResponse());
+		TestServer.Run(WebApiManager.StartApiPuzzleResult(new BattleResultData { IsVictory = true, RushCoin = 40, CharaIds = team }));
+		Assert.Equal(12000 + 80 + 40, player.Coins);
+		Assert.Equal(40 + 10, player.ShoppingPoint);
+		Assert.Equal(2500UL + 30, units.GetUnitData(30010000).variant.Exp);
+		Assert.Equal(800UL + 24, units.GetUnitData(30050000).variant.Exp);
+		Assert.Equal(0UL + 20, units.GetUnitData(10010000).variant.Exp);
 		Assert.Equal(103, WebApiManager.GetPuzzleResultResponse().u_story_card_set.mission_id);
 
-		// The next battle forgets the last result.
-		var start = WebApiManager.CreateApiPuzzleStart();
-		start.Post();
-		Assert.Null(WebApiManager.GetPuzzleResultResponse());
-		Assert.Equal(WebApiStatus.OK, TestServer.Run(start).StatusCode);
+		// After the card's last mission comes the first of the card that follows it.
+		StartBattle(103);
+		TestServer.Run(WebApiManager.StartApiPuzzleResult(new BattleResultData { IsVictory = true, CharaIds = team }));
+		var set = WebApiManager.GetPuzzleResultResponse().u_story_card_set;
+		Assert.Equal((2, 201), (set.story_card_id, set.mission_id));
+
+		// With no stamina left the start is refused with the code the preparation checks.
+		for (int i = 0; i < 7; i++) { Assert.Equal(WebApiStatus.OK, StartBattle(201).StatusCode); }
+		var refused = StartBattle(201);
+		Assert.Equal(WebApiStatus.PlayerException, refused.StatusCode);
+		Assert.Equal(6, refused.ErrorCode);
+		var kept = TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData;
+		Assert.Equal(0, kept.u_player.stamina + kept.u_player.stamina_over);
+		Assert.Equal(12120 + 120, kept.u_player.coin);
+	}
+
+	[Fact]
+	public void TicketsRaiseTheAskedUnitsExpAndAreTaken()
+	{
+		Boot();
+		var player = ResourceManager.PlayerData;
+		var units = ResourceManager.CharacterDatabase;
+
+		// Each level ticket adds LevelTicketExp, each skill ticket SkillTicketExp, to the unit asked alone.
+		Assert.Equal(WebApiStatus.OK, TestServer.Run(WebApiManager.StartApiUnitLevelTicket(30050000, 3)).StatusCode);
+		Assert.Equal(800UL + 3 * 1000, units.GetUnitData(30050000).variant.Exp);
+		Assert.Equal(2500UL, units.GetUnitData(30010000).variant.Exp);
+		Assert.Equal(1, player.LevelTicket);
+		Assert.Equal(WebApiStatus.OK, TestServer.Run(WebApiManager.StartApiUnitSkillTicket(10050000, 2)).StatusCode);
+		Assert.Equal(10 + 2 * 100, units.GetUnitData(10050000).variant.SkillExp);
+		Assert.Equal(1, player.SkillTicket);
+
+		// More tickets than are left, or a unit the player lacks, is refused and changes nothing.
+		Assert.Equal(WebApiStatus.UnitException, TestServer.Run(WebApiManager.StartApiUnitLevelTicket(30050000, 2)).StatusCode);
+		Assert.Equal(WebApiStatus.UnitException, TestServer.Run(WebApiManager.StartApiUnitSkillTicket(20040000, 1)).StatusCode);
+		var kept = TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData;
+		Assert.Equal((1, 1), (kept.u_player.level_ticket, kept.u_player.skill_ticket));
+		Assert.Equal(3800UL, kept.u_unit.Single(u => u.unit_id == 30050000).unit_exp);
+	}
+
+	[Fact]
+	public void AGachaDrawIsRefusedWithoutTheTicketOrTheCoins()
+	{
+		Boot();
+		var player = ResourceManager.PlayerData;
+
+		// The one premium ticket draws once; a second ticket draw is refused.
+		Assert.Equal(WebApiStatus.OK, TestServer.Run(WebApiManager.StartApiGasha(2, (int)GachaKind.Ticket, 1002)).StatusCode);
+		var noTicket = TestServer.Run(WebApiManager.StartApiGasha(2, (int)GachaKind.Ticket, 1002));
+		Assert.Equal(WebApiStatus.GashaException, noTicket.StatusCode);
+		// Ten coin draws cost 9000 of the 12000 coins; the next ten are refused and cost nothing.
+		Assert.Equal(WebApiStatus.OK, TestServer.Run(WebApiManager.StartApiGasha(1, (int)GachaKind.Coin10, 0)).StatusCode);
+		Assert.Equal(WebApiStatus.GashaException, TestServer.Run(WebApiManager.StartApiGasha(1, (int)GachaKind.Coin10, 0)).StatusCode);
+		var kept = TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData;
+		Assert.Equal(3000, kept.u_player.coin);
+		Assert.Equal(0, kept.u_gasha_ticket.Single(t => t.gasha_ticket_id == 1002).gasha_ticket_num);
+	}
+
+	[Fact]
+	public void ChangesToThePlayerAreKeptForTheNextPlayerAnswer()
+	{
+		Boot();
+		TestServer.Run(WebApiManager.StartApiUnitSet(10010000, 10050000));
+		TestServer.Run(WebApiManager.StartApiUnitFavorite(10010000));
+		TestServer.Run(WebApiManager.StartApiRoomUnit(new[] { new CharacterRoom(101, 10050000) }));
+		TestServer.Run(WebApiManager.StartApiRoomItem(30010000, new[] { 100001, 120001 }));
+		TestServer.Run(WebApiManager.StartApiRoomRelease(103));
+		TestServer.Run(WebApiManager.StartApiPlayerBirthday("19991231"));
+		// A bad request is answered with an error status.
+		Assert.Equal(WebApiStatus.BadRequest, TestServer.Run(WebApiManager.StartApiRoomRelease(999)).StatusCode);
+
+		var kept = TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData;
+		Assert.Equal((10010000UL, 10050000UL), (kept.u_unit_set.leader_unit_id, kept.u_unit_set.sub_unit_id));
+		Assert.Equal(10010000UL, kept.u_unit_favorite.unit_id);
+		Assert.Equal(10050000UL, kept.u_room.Single(r => r.room_no == 101).unit_id);
+		Assert.True(kept.u_room.Single(r => r.room_no == 103).is_release);
+		Assert.Equal(new[] { 100001, 120001 }, kept.u_chara_item.Where(c => c.chara_id == 3001).Select(c => c.item_id));
+		Assert.Equal("19991231", kept.u_player.birthday);
 	}
 
 	[Fact]
