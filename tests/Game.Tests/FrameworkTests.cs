@@ -252,6 +252,33 @@ public class FrameworkTests
 	}
 
 	[Fact]
+	public void AHeldButtonReportsTheHoldOnceAndTheBackKeyReleasesOnlyABackButton()
+	{
+		StartEngine("TitleScene");
+		var window = new GameObject("Window");
+		var held = Button("Held", EButtonID.Title_Start, window.transform);
+		var back = Button("Back", EButtonID.Common_Back, window.transform);
+		int holds = 0, heldReleases = 0, backs = 0;
+		held.onHeld.AddListener(() => holds++);
+		held.onReleased.AddListener(() => heldReleases++);
+		back.onReleased.AddListener(() => backs++);
+
+		// A press held for a second is reported once.
+		held.OnPointerDown(new PointerEventData());
+		Host.RunUntil(() => false, 0.5f);
+		Assert.Equal(0, holds);
+		Assert.True(Host.RunUntil(() => holds == 1, 1f));
+		Host.RunUntil(() => false, 1.5f);
+		Assert.Equal(1, holds);
+
+		Input.SetKey(KeyCode.Escape, true);
+		Input.SetKey(KeyCode.Escape, false);
+		Host.Step();
+		Assert.Equal(1, backs);
+		Assert.Equal(0, heldReleases);
+	}
+
+	[Fact]
 	public void ButtonReleaseIsRoutedToButtonClicked()
 	{
 		Host.Reset();
