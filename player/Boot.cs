@@ -49,7 +49,9 @@ public class Boot
 		WebApiManager.BaseURL = "http://127.0.0.1:" + port + "/";
 		print("game server stand-in: " + WebApiManager.BaseURL);
 
+		// The load completes at the next frame; what is made after it belongs to the title scene.
 		SceneManager.LoadScene("TitleScene");
+		Host.Step();
 		Camera("MainCamera", Tag.MainCamera).AddComponent<MainCamera>();
 		Camera("UiCamera", Tag.UiCamera);
 

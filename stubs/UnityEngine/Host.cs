@@ -52,13 +52,14 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			QuitRequested = false;
 			SceneManagement.SceneManager.activeScene = "";
+			SceneManagement.SceneManager.loadingScene = null;
 			PlayerPrefs.ClearCache();
 			Resources.ClearRegistered();
 			Input.Clear();
 			Debug.unityLogger.logEnabled = true;
 		}
 
-		// One frame: Start, Update, coroutines, LateUpdate, then the destroys due this frame.
+		// One frame: a scene load asked for in the last frame, Start, Update, coroutines, LateUpdate, then the destroys due this frame.
 		public static void Step(float deltaTime = 1f / 60f)
 		{
 			Time.frameCount++;
@@ -68,6 +69,7 @@ namespace UnityEngine
 			Time.deltaTime = deltaTime * Time.timeScale;
 			Time.time += Time.deltaTime;
 
+			SceneManagement.SceneManager.CompleteLoad();
 			foreach (var b in behaviours.ToArray())
 				if (!b.started && b.isActiveAndEnabled)
 				{

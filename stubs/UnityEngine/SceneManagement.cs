@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: scenes are names only; loading one destroys the objects not kept by DontDestroyOnLoad.
+// Stand-in for the Unity engine: scenes are names only; a load completes at the next frame, destroying the objects
+// not kept by DontDestroyOnLoad.
 using System.Linq;
 
 namespace UnityEngine.SceneManagement
@@ -11,14 +12,20 @@ namespace UnityEngine.SceneManagement
 	public class SceneManager
 	{
 		internal static string activeScene = "";
+		internal static string loadingScene;
 
 		public static Scene GetActiveScene() => new Scene { name = activeScene };
 
-		public static void LoadScene(string sceneName)
+		public static void LoadScene(string sceneName) => loadingScene = sceneName;
+
+		// Called by the frame loop at the start of a frame.
+		internal static void CompleteLoad()
 		{
+			if (loadingScene == null) return;
 			foreach (var go in GameObject.all.Where(g => g.transform.parent == null && !g.keepOnLoad).ToArray())
 				Object.DestroyNow(go);
-			activeScene = sceneName;
+			activeScene = loadingScene;
+			loadingScene = null;
 		}
 	}
 

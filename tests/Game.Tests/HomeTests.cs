@@ -950,8 +950,13 @@ public class HomeTests
 		Assert.True(scene.Tutorial.IsStart);
 		Assert.True(((OpCutScene)scene.Current).IsPlaying);
 
-		// When the demo ends, the tutorial's first battle starts.
-		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "PuzzleScene"));
+		// When the demo ends, the tutorial's first battle starts; the home scene ticks no more once it has asked for the load.
+		var errors = new System.IO.StringWriter();
+		var stderr = Console.Error;
+		Console.SetError(errors);
+		try { Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "PuzzleScene")); }
+		finally { Console.SetError(stderr); }
+		Assert.DoesNotContain("Exception", errors.ToString());
 		Assert.Equal((int)UITutorial.StepId.Battle1, AppClient.AppOptions.TutorialStep);
 		Assert.Equal(ResourceManager.GlobalDatabase.GetGlobalSettings().TutorialEnemy1Id, ResourceManager.PlayerData.EnemyID);
 	}

@@ -20,10 +20,11 @@ static class TestServer
 		return current;
 	}
 
-	// Loads the scene, makes the cameras that the engine finds by tag, and sets the engine up.
+	// Loads the scene (it completes at the next frame), makes the cameras that the engine finds by tag, and sets the engine up.
 	public static void StartScene(string scene)
 	{
 		SceneManager.LoadScene(scene);
+		Host.Step();
 		var main = new GameObject("MainCamera") { tag = Tag.MainCamera };
 		main.AddComponent<Camera>();
 		main.AddComponent<MainCamera>();
