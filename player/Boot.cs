@@ -2,6 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
 using TMPro;
 using UI;
 using UnityEngine;
@@ -13,6 +16,8 @@ public class Boot
 	public readonly string DataFolder;
 	public readonly List<string> Reached = new List<string>();
 	public TitleScene Title { get; private set; }
+	// The bundles that the download scene fetched; null when the title went straight home.
+	public string[] Fetched { get; private set; }
 	GameServer.Server server;
 
 	public Boot(string dataFolder)
@@ -45,7 +50,11 @@ public class Boot
 			: "settings: reading back " + string.Join(", ", Array.ConvertAll(saved, Path.GetFileName)));
 
 		server = new GameServer.Server(Path.Combine(AppContext.BaseDirectory, "GameServer", "data"));
-		int port = server.Start();
+		// A folder keeps its server address from run to run, as a real server does (the bundle cache is kept for
+		// the address); a busy port gives way to a free one.
+		int port = 10000 + (int)(BitConverter.ToUInt32(MD5.HashData(Encoding.UTF8.GetBytes(Path.GetFullPath(DataFolder))), 0) % 20000);
+		try { server.Start(port); }
+		catch (HttpListenerException) { port = server.Start(); }
 		WebApiManager.BaseURL = "http://127.0.0.1:" + port + "/";
 		print("game server stand-in: " + WebApiManager.BaseURL);
 
@@ -86,6 +95,12 @@ public class Boot
 				Title.TitleMenu.StartButton.OnPointerUp(new PointerEventData());
 				pressed = true;
 			}
+			if (Fetched == null && SceneManager.GetActiveScene().name == "DownloadScene")
+			{
+				Fetched = AssetBundleManager.GetNotCachedAssetBundleNames();
+				print("download scene: fetching " + string.Join(", ", Fetched));
+				MakeDownloadScene();
+			}
 			while (next < steps.Length && steps[next].reached())
 			{
 				Reached.Add(steps[next].name);
@@ -98,12 +113,39 @@ public class Boot
 		{
 			print("not reached: " + steps[next].name);
 		}
+		else
+		{
+			print(Fetched == null ? "asset bundles: all cached, no download" : "asset bundles fetched: " + string.Join(", ", Fetched));
+		}
 		return done;
 	}
 
 	public void Stop()
 	{
 		server?.Stop();
+	}
+
+	// Makes what the download scene holds: the scene and its window with the fields the window uses.
+	static void MakeDownloadScene()
+	{
+		var root = new GameObject("DownloadScene");
+		root.SetActive(false);
+		var scene = root.AddComponent<DownloadScene>();
+		var window = scene.DownloadWindow = Child("DownloadWindow", root.transform).AddComponent<DownloadWindow>();
+		var bar = Child("Progress", window.transform);
+		bar.AddComponent<RectTransform>();
+		window.progressBar = bar.AddComponent<CommonGauge>();
+		window.progressText = Child("ProgressText", window.transform).AddComponent<TextMeshProUGUI>();
+		window.loadingTicker = Child("Loading", window.transform);
+		window.charaRoot = Child("Charas", window.transform).transform;
+		window.charaNameText = Child("CharaName", window.transform).AddComponent<TextMeshProUGUI>();
+		window.charaDescText = Child("CharaDesc", window.transform).AddComponent<TextMeshProUGUI>();
+		// One page a character: five.
+		window.pageAnim = new Animator[5];
+		for (int i = 0; i < 5; i++)
+			window.pageAnim[i] = Child("Chara" + i, window.charaRoot).AddComponent<Animator>();
+		window.arrowButton = new[] { Child("Left", window.transform).AddComponent<ButtonEx>(), Child("Right", window.transform).AddComponent<ButtonEx>() };
+		root.SetActive(true);
 	}
 
 	static GameObject Camera(string name, string tag)

@@ -107,6 +107,17 @@ public static class AssetBundleManager
 		return (info != null) ? info.size : 0;
 	}
 
+	/// <summary>The listed bundles that the cache does not hold, which a download fetches.</summary>
+	public static string[] GetNotCachedAssetBundleNames() {
+		return Array.FindAll(GetAllAssetBundleNames(), name => !isCached(name));
+	}
+
+	// A cached file of the listed size is used as it is.
+	private static bool isCached(string bundleName) {
+		string file = Path.Combine(CacheFolder, bundleName);
+		return File.Exists(file) && new FileInfo(file).Length == GetAssetBundleSize(bundleName);
+	}
+
 	/// <summary>
 	/// callback(progress, fileIndex, isComplete, error): while a file downloads, progress is that
 	/// file's; on completion or error it is the share of all bytes done.
@@ -127,8 +138,7 @@ public static class AssetBundleManager
 			string name = bundleNames[i];
 			long size = GetAssetBundleSize(name);
 			string file = Path.Combine(CacheFolder, name);
-			// A cached file of the listed size is used as it is.
-			if(!File.Exists(file) || new FileInfo(file).Length != size) {
+			if(!isCached(name)) {
 				using(UnityWebRequest www = UnityWebRequest.Get(bundleUrl + name)) {
 					UnityWebRequestAsyncOperation op = www.SendWebRequest();
 					while(!op.isDone) {

@@ -7,7 +7,8 @@ using UI;
 /// <summary>
 ///     タイトルシーン: waits for the start button, then lets master data load, authorises and loads
 ///     the player, asks a new player (no name yet) to accept the terms and choose a name, and goes
-///     on to the home scene. The take-over, contact, cache and web view windows open from the menu.
+///     on to the download scene while asset bundles are missing from the cache, else to the home
+///     scene. The take-over, contact, cache and web view windows open from the menu.
 /// </summary>
 public class TitleScene : SceneBase
 {
@@ -124,9 +125,9 @@ public class TitleScene : SceneBase
 
     void End_Tick(StateMachine sm)
     {
-        if (isLoading || UIManager.FadeController.CurrentState != FadeController.EState.Black) return;
+        if (isLoading || UIManager.FadeController.CurrentState != FadeController.EState.Black || !AssetBundleManager.Initialized) return;
         isLoading = true;
-        LoadLevel("HomeScene");
+        LoadLevel(AssetBundleManager.GetNotCachedAssetBundleNames().Length > 0 ? "DownloadScene" : "HomeScene");
     }
 
     // Windows opened from the menu

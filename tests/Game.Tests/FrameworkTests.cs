@@ -100,7 +100,7 @@ public class FrameworkTests
 	}
 
 	[Fact]
-	public void TitleSceneStepsFromStartButtonToHomeScene()
+	public void TitleSceneStepsFromStartButtonToTheDownloadScene()
 	{
 		StartEngine("TitleScene");
 		// Built inactive, so every Awake sees its fields set.
@@ -132,7 +132,8 @@ public class FrameworkTests
 				var state = (TitleScene.State)scene.stateMachine.CurrentStateId;
 				if (states.Count == 0 || states[states.Count - 1] != state) states.Add(state);
 			}
-			return SceneManager.GetActiveScene().name == "HomeScene";
+			// A fresh folder caches no asset bundle yet.
+			return SceneManager.GetActiveScene().name == "DownloadScene";
 		}));
 		// The stored player has a name, so terms and name entry are skipped.
 		Assert.Equal(new[] { TitleScene.State.Title, TitleScene.State.Login, TitleScene.State.End }, states);
