@@ -120,8 +120,10 @@ public class Boot
 		return done;
 	}
 
+	// The app closes: the game hears it as from the engine, then the server stops.
 	public void Stop()
 	{
+		Host.Quit();
 		server?.Stop();
 	}
 

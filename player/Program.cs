@@ -31,6 +31,7 @@ static class Program
 		finally
 		{
 			boot.Stop();
+			Console.WriteLine("app closed: the game was told it quits");
 		}
 	}
 }

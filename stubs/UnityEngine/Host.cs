@@ -111,12 +111,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static void Pause(bool paused)
-		{
-			foreach (var b in behaviours.ToArray())
-				if (Object.Alive(b)) Send(b, "OnApplicationPause", paused);
-		}
-
+		// The app closes: OnApplicationQuit on the live behaviours.
 		public static void Quit()
 		{
 			foreach (var b in behaviours.ToArray())
