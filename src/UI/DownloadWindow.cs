@@ -166,6 +166,8 @@ namespace UI
             int index = 0;
             float rate = 0;
             do {
+                // Each attempt waits for its own result; a retry after an error starts clear.
+                IsError = false;
                 AssetBundleManager.DownloadAssetBundle( bundleNames, ( progress, fileIndex, isComplete, error ) => {
                     if( error != null ) {
                         setProgress( progress );

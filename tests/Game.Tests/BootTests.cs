@@ -1,5 +1,7 @@
 using System.IO;
+using UI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class BootTests
@@ -29,5 +31,42 @@ public class BootTests
 		second.Stop();
 		Assert.Equal(uuid, AppClient.AppOptions.Uuid);
 		Assert.Null(second.Fetched);
+	}
+
+	[Fact]
+	public void ABundleMissingOnTheServerShowsTheErrorDialogAndIsFetchedOnRetry()
+	{
+		string bundle = Path.Combine(System.AppContext.BaseDirectory, "GameServer", "data", "AssetBundles", "AndroidAtc", "title");
+		File.Move(bundle, bundle + ".away");
+		try
+		{
+			var boot = new Boot(Directory.CreateTempSubdirectory("boot-").FullName);
+			boot.Start(_ => { });
+			EngineSingleton<UIManager>.Instance.commonDialogPrefab = HomeTests.DialogPrefab();
+			Assert.False(boot.Run(_ => { }, 10f));
+			Assert.Equal(new[] { "title" }, boot.Fetched);
+			// Each answer retries once: still missing, the one dialog shows again.
+			Answer();
+			Host.RunUntil(() => false, 1f);
+			Assert.Single(Object.FindObjectsOfType<CommonDialog>());
+
+			File.Move(bundle + ".away", bundle);
+			Answer();
+			Assert.True(boot.Run(_ => { }));
+			boot.Stop();
+			Assert.Empty(AssetBundleManager.GetNotCachedAssetBundleNames());
+		}
+		finally
+		{
+			if (File.Exists(bundle + ".away")) File.Move(bundle + ".away", bundle);
+		}
+	}
+
+	static void Answer()
+	{
+		Assert.True(Host.RunUntil(() => EngineSingleton<AppClient>.Instance.IsDialogActive && Object.FindObjectOfType<CommonDialog>() != null));
+		Host.Step();
+		Object.FindObjectOfType<CommonDialog>().button[1].OnPointerClick(new PointerEventData());
+		Assert.True(Host.RunUntil(() => !EngineSingleton<AppClient>.Instance.IsDialogActive));
 	}
 }

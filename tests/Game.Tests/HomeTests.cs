@@ -88,7 +88,7 @@ public class HomeTests
 		&& scene.IsReady && HomeScene.TransitionCtl.IsNone && !scene.IsFrameAnimClosing
 		&& UnityEngine.Object.FindObjectOfType<LoginBonusWindow>() == null;
 
-	static GameObject DialogPrefab()
+	internal static GameObject DialogPrefab()
 	{
 		return Template("CommonDialog", go =>
 		{
