@@ -1,15 +1,18 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// A footer or window button: its Button's click event, and enabling without hiding it.
-/// </summary>
-public class UIButton : MonoBehaviour
+namespace UI.Home
 {
-	public Button.ButtonClickedEvent onClick { get { return GetComponent<Button>().onClick; } }
-
-	public void SetEnabled(bool enable)
+	/// <summary>
+	/// A footer or window button: its Button's click event, and enabling without hiding it.
+	/// </summary>
+	public class UIButton : MonoBehaviour
 	{
-		GetComponent<Button>().interactable = enable;
+		public Button.ButtonClickedEvent onClick { get { return GetComponent<Button>().onClick; } }
+
+		public void SetEnabled(bool enable)
+		{
+			GetComponent<Button>().interactable = enable;
+		}
 	}
 }

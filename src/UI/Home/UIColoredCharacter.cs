@@ -1,33 +1,36 @@
 using UnityEngine;
 
-/// <summary>
-/// Tints every mesh of a character model, e.g. to fade it in or out. It works on a model that is
-/// not shown yet.
-/// </summary>
-public class UIColoredCharacter : MonoBehaviour
+namespace UI.Home
 {
-	Renderer[] renderers;
-
-	Renderer[] Renderers
+	/// <summary>
+	/// Tints every mesh of a character model, e.g. to fade it in or out. It works on a model that is
+	/// not shown yet.
+	/// </summary>
+	public class UIColoredCharacter : MonoBehaviour
 	{
-		get
+		Renderer[] renderers;
+
+		Renderer[] Renderers
 		{
-			if (renderers == null || renderers.Length == 0)
+			get
 			{
-				renderers = GetComponentsInChildren<Renderer>(true);
+				if (renderers == null || renderers.Length == 0)
+				{
+					renderers = GetComponentsInChildren<Renderer>(true);
+				}
+				return renderers;
 			}
-			return renderers;
 		}
-	}
 
-	/// <summary>True once the model's meshes are there.</summary>
-	public bool IsReady { get { return Renderers.Length > 0; } }
+		/// <summary>True once the model's meshes are there.</summary>
+		public bool IsReady { get { return Renderers.Length > 0; } }
 
-	public void SetColor(Color color)
-	{
-		foreach (var r in Renderers)
+		public void SetColor(Color color)
 		{
-			r.material.color = color;
+			foreach (var r in Renderers)
+			{
+				r.material.color = color;
+			}
 		}
 	}
 }
