@@ -200,12 +200,13 @@ public class HomeTests
 			w.closeButton = Btn("Close", go.transform);
 		});
 		Prefab("Other", go => go.AddComponent<Other>());
-		Prefab("CharacterListIcon", go =>
-		{
-			var icon = go.AddComponent<CharacterIcon>();
-			icon.image = Add<Image>("Image", go.transform);
-			icon.tag = new GameObject[0];
-		});
+		foreach (var name in new[] { "CharacterListIcon", "CharacterIconM", "CharacterSelectIcon", "CharacterBondsIcon" })
+			Prefab(name, go =>
+			{
+				var icon = go.AddComponent<CharacterIcon>();
+				icon.image = Add<Image>("Image", go.transform);
+				icon.tag = new GameObject[0];
+			});
 	}
 
 	static HomeScene BuildScene()
@@ -413,6 +414,91 @@ public class HomeTests
 		Assert.True(Host.RunUntil(() => !scene.IsSubWindow));
 		Assert.False(room.IsOwnerChanged());
 		Assert.Equal(10010000UL, AppClient.GetCharacterRoom(101).Id);
+	}
+
+	static CharacterSimple Simple(string name, Transform parent)
+	{
+		var go = Obj(name, parent);
+		go.AddComponent<RectTransform>();
+		var simple = go.AddComponent<CharacterSimple>();
+		simple.iconRoot = Obj("Icon", go.transform).transform;
+		simple.levelText = Text("Level", go.transform);
+		simple.powerText = Text("Power", go.transform);
+		simple.skillLevel = Text("SkillLevel", go.transform);
+		simple.skillDesc = Text("SkillDesc", go.transform);
+		simple.frame = Obj("Frame", go.transform);
+		simple.xmark = Obj("XMark", go.transform);
+		simple.detailButton = Btn("Detail", go.transform);
+		simple.unlockButton = Btn("Unlock", go.transform);
+		simple.skillIcon = Add<CharacterSkillIcon>("Skill", go.transform);
+		simple.skillIcon.skillRangeRoot = Obj("Ranges", simple.skillIcon.transform).transform;
+		simple.skillIcon.skillRangeIcon = Add<Image>("Range", simple.skillIcon.transform);
+		simple.skillIcon.skillTypeIcon = Add<Image>("Type", simple.skillIcon.transform);
+		return simple;
+	}
+
+	[Fact]
+	public void ALevelTicketRaisesTheShownUnitsExpOneTicketAPress()
+	{
+		BootToMansion();
+		Prefab("CharacterSelect02", go =>
+		{
+			var page = go.AddComponent<CharacterSelect>();
+			page.root = Obj("Root", go.transform).transform;
+			page.mainRoot = Obj("Main", page.root).transform;
+			page.chrSimple = new[] { Simple("Leader", page.mainRoot), Simple("Sub", page.mainRoot) };
+			page.chrTable = Add<CharacterTable>("Table", page.mainRoot);
+			page.chrTable.listRoot = Obj("List", page.chrTable.transform).transform;
+			page.chrTable.pagePrefab = Template("TablePage");
+			page.chrFolder = Add<CharacterFolder>("Folder", page.mainRoot);
+			page.chrFolder.iconRoot = Obj("Icons", page.chrFolder.transform).transform;
+			page.arrowButton = new[] { Add<ButtonEx>("Left", go.transform), Add<ButtonEx>("Right", go.transform) };
+		});
+		Prefab("CharacterDetail", go =>
+		{
+			var d = go.AddComponent<CharacterDetail>();
+			foreach (var field in new[] { "nameText", "levelText", "powerText", "skillNameText", "skillLevelText", "skillDescText", "leaderSkillText" })
+				typeof(CharacterDetail).GetField(field).SetValue(d, Text(field, go.transform));
+			d.iconRoot = Obj("Icons", go.transform).transform;
+			d.unlockButton = Btn("Unlock", go.transform);
+			d.skillTicketButton = Btn("SkillTicket", go.transform);
+			d.levelTicketButton = Btn("LevelTicket", go.transform);
+			d.helpButton = Btn("Help", go.transform);
+			d.levelTicketUpPrefab = Template("LevelTicketUp", t =>
+			{
+				var up = t.AddComponent<LevelTicketUp>();
+				up.levelNum = Text("Level", t.transform);
+				up.powerNum = Text("Power", t.transform);
+				up.expGauge = Add<CommonGauge>("Gauge", t.transform);
+				up.expGauge.gameObject.AddComponent<Image>();
+				up.maxupRoot = Obj("MaxUp", t.transform);
+				up.maxupText = Text("MaxUpText", t.transform);
+				up.anim = t.AddComponent<Animator>();
+				up.levelupAnim = Anim("LevelUp", t.transform);
+			});
+		});
+		Click(scene.footerRoot.Find("UIFooter/CharaButton").GetComponent<Button>());
+		Assert.True(Host.RunUntil(() => scene.CurrentId == UI.Home.PageId.CharacterSelect && IsIdle));
+		var page = (CharacterSelect)scene.Current;
+
+		// The leader's detail, after its help on the first visit.
+		Click(page.Leader.detailButton);
+		Assert.True(Host.RunUntil(() => scene.IsActiveHelp));
+		Click(UnityEngine.Object.FindObjectOfType<UI.TutorialPopup>().closeButton);
+		var detail = UnityEngine.Object.FindObjectOfType<CharacterDetail>();
+		Assert.True(Host.RunUntil(() => !scene.IsActiveHelp && !page.IsOpenSubWindow && detail.Id == 30010000UL));
+		var unit = ResourceManager.CharacterDatabase.GetUnitData(30010000UL);
+		ulong exp = unit.variant.Exp;
+		int tickets = ResourceManager.PlayerData.LevelTicket;
+
+		// One press uses one ticket: the server adds its exp to the shown unit, and the detail shows the new level.
+		Click(detail.levelTicketButton);
+		Assert.True(page.IsOpenTicketWindow);
+		Assert.True(Host.RunUntil(() => !page.IsOpenTicketWindow, 60f));
+		unit = ResourceManager.CharacterDatabase.GetUnitData(30010000UL);
+		Assert.Equal(exp + (ulong)ResourceManager.GlobalDatabase.GetGlobalSettings().LevelTicketExp, unit.variant.Exp);
+		Assert.Equal(tickets - 1, ResourceManager.PlayerData.LevelTicket);
+		Assert.True(Host.RunUntil(() => detail.levelText.text == string.Format("{0}/{1}", unit.variant.Level, unit.variant.MaxLevel)));
 	}
 
 	[Fact]
