@@ -289,6 +289,15 @@ namespace GameServer
 			else if (type == 19) { Rows(answer, "u_gasha_ticket").Add(AddTicket((int)misc, num)); }
 		}
 
+		// Gives the rewards of the m_reward_management rows with these ids.
+		void GiveRewards(ICollection<int> ids, JObject answer)
+		{
+			foreach (var reward in Master("m_reward_management").Where(c => ids.Contains((int)c["RewardManagementId"])))
+			{
+				Give((int)reward["RewardType"], (int)reward["Num"], (ulong)reward["MiscId"], answer);
+			}
+		}
+
 		// The added rows are copies, as JArray.Add copies a row that has a parent.
 		static JArray Rows(JObject answer, string name)
 		{
@@ -321,11 +330,7 @@ namespace GameServer
 			if (row == null || !(bool)row["clear_flag"] || (bool)row["get_flag"]) { return Error(458, 1, out status); }
 			row["get_flag"] = true;
 			var answer = new JObject();
-			var ids = new[] { 1, 2, 3 }.Select(i => (int)row["reward_management_id" + i]).ToList();
-			foreach (var reward in Master("m_reward_management").Where(c => ids.Contains((int)c["RewardManagementId"])))
-			{
-				Give((int)reward["RewardType"], (int)reward["Num"], (ulong)reward["MiscId"], answer);
-			}
+			GiveRewards(new[] { 1, 2, 3 }.Select(i => (int)row["reward_management_id" + i]).ToList(), answer);
 			status = 200;
 			return WithPlayer(answer);
 		}
@@ -474,10 +479,7 @@ namespace GameServer
 			var visit = Stored(name);
 			visit["visit_player"] = Profile(row);
 			visit["visit_player_room"] = row["player_room"];
-			foreach (var reward in Master("m_reward_management").Where(c => (int)c["RewardManagementId"] == (int)visit["reward_management_id"]))
-			{
-				Give((int)reward["RewardType"], (int)reward["Num"], (ulong)reward["MiscId"], visit);
-			}
+			GiveRewards(new[] { (int)visit["reward_management_id"] }, visit);
 			return WithPlayer(visit);
 		}
 
