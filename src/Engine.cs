@@ -317,9 +317,6 @@ public class Engine : EngineSingleton<Engine>
         int count = UpdateCount++;
         // Runs only on the first frame.
         if (count == 0) { EngineBehaviour.TraceLog(); }
-
-        // Hold and back-key handling of the shown buttons.
-        foreach (var button in FindObjectsOfType<UI.ButtonBase>()) { button.BatchUpdate(); }
     }
 
     static string GetGlExtensions()

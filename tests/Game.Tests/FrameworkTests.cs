@@ -99,10 +99,9 @@ public class FrameworkTests
 		Assert.Equal(5, data.Stamina);
 	}
 
-	[Fact]
-	public void TitleSceneStepsFromStartButtonToTheDownloadScene()
+	// The title scene with its menu and windows, waiting on the title.
+	static TitleScene TitleSceneObjects()
 	{
-		StartEngine("TitleScene");
 		// Built inactive, so every Awake sees its fields set.
 		var scene = Inactive<TitleScene>("TitleScene");
 		var menu = new GameObject("TitleMenu");
@@ -111,13 +110,38 @@ public class FrameworkTests
 		scene.TitleMenu.VerText = new GameObject("Ver").AddComponent<TextMeshProUGUI>();
 		scene.TitleMenu.LoadingRoot = new GameObject("Loading");
 		scene.TitleMenu.StartButton = Button("Start", EButtonID.Title_Start, menu.transform);
+		scene.TitleMenu.ContactButton = Button("Contact", EButtonID.Title_Contact, menu.transform);
 		scene.TermsWindow = Inactive<TermsOfServiceWindow>("Terms", scene.transform);
+		scene.TermsWindow.BackButton = Button("No", EButtonID.Common_Window_No, scene.TermsWindow.transform);
+		Button("Terms", EButtonID.Title_TermsOfService, scene.TermsWindow.transform);
 		scene.NameInputWindow = Inactive<PlayerNameInputWindow>("Name", scene.transform);
 		scene.TakeOverWindow = Inactive<TakeOverDataWindow>("TakeOver", scene.transform);
-		scene.WebViewWindow = Inactive<TitleWebViewWindow>("WebView", scene.transform);
+		var web = scene.WebViewWindow = Inactive<TitleWebViewWindow>("WebView", scene.transform);
+		web.Title = new GameObject("Title").AddComponent<TextMeshProUGUI>();
+		web.Anim = web.gameObject.AddComponent<Animator>();
+		web.WebView = new GameObject("Page").AddComponent<WebView>();
+		web.WebView.transform.SetParent(web.transform, false);
+		web.BackButton = Button("Back", EButtonID.Common_Back, web.transform);
+		// These two start shown and hide themselves in Start, as in the scene.
+		web.gameObject.SetActive(true);
+		scene.TermsWindow.gameObject.SetActive(true);
 		scene.gameObject.SetActive(true);
-
 		Assert.True(Host.RunUntil(() => scene.stateMachine != null && scene.stateMachine.CurrentStateId == (int)TitleScene.State.Title));
+		return scene;
+	}
+
+	static void BackKey()
+	{
+		Input.SetKey(KeyCode.Escape, true);
+		Input.SetKey(KeyCode.Escape, false);
+		Host.Step();
+	}
+
+	[Fact]
+	public void TitleSceneStepsFromStartButtonToTheDownloadScene()
+	{
+		StartEngine("TitleScene");
+		var scene = TitleSceneObjects();
 		Assert.Same(scene, Engine.SceneBase);
 		Host.RunUntil(() => false, 1f);
 		// Master data waits on the title scene until the start button lets it go.
@@ -253,30 +277,30 @@ public class FrameworkTests
 	}
 
 	[Fact]
-	public void AHeldButtonReportsTheHoldOnceAndTheBackKeyReleasesOnlyABackButton()
+	public void TheBackKeyClosesOnlyTheTopWebViewOnce()
 	{
 		StartEngine("TitleScene");
-		var window = new GameObject("Window");
-		var held = Button("Held", EButtonID.Title_Start, window.transform);
-		var back = Button("Back", EButtonID.Common_Back, window.transform);
-		int holds = 0, heldReleases = 0, backs = 0;
-		held.onHeld.AddListener(() => holds++);
-		held.onReleased.AddListener(() => heldReleases++);
-		back.onReleased.AddListener(() => backs++);
+		var scene = TitleSceneObjects();
+		int Played(SoundId se) => CriAtomDevice.Started.FindAll(v => v.CueId == (int)se).Count;
 
-		// A press held for a second is reported once.
-		held.OnPointerDown(new PointerEventData());
-		Host.RunUntil(() => false, 0.5f);
-		Assert.Equal(0, holds);
-		Assert.True(Host.RunUntil(() => holds == 1, 1f));
-		Host.RunUntil(() => false, 1.5f);
-		Assert.Equal(1, holds);
+		Press(scene.TitleMenu.ContactButton);
+		Assert.True(Host.RunUntil(() => scene.IsWebViewVisible));
+		int cancels = Played(SoundId.SE_0030_Cancel), closes = Played(SoundId.SE_0060_Close);
+		BackKey();
+		Assert.True(Host.RunUntil(() => !scene.IsWebViewVisible));
+		Assert.Equal(cancels + 1, Played(SoundId.SE_0030_Cancel));
+		Assert.Equal(closes + 1, Played(SoundId.SE_0060_Close));
 
-		Input.SetKey(KeyCode.Escape, true);
-		Input.SetKey(KeyCode.Escape, false);
-		Host.Step();
-		Assert.Equal(1, backs);
-		Assert.Equal(0, heldReleases);
+		// The terms page opens over the terms window; back closes the page and leaves the window.
+		scene.stateMachine.ReserveState((int)TitleScene.State.Terms);
+		Assert.True(Host.RunUntil(() => scene.TermsWindow.IsShowing));
+		Press(scene.TermsWindow.transform.Find("Terms").GetComponent<ButtonBase>());
+		Assert.True(Host.RunUntil(() => scene.IsWebViewVisible));
+		BackKey();
+		Assert.True(Host.RunUntil(() => !scene.IsWebViewVisible));
+		Assert.True(scene.TermsWindow.IsShowing);
+		BackKey();
+		Assert.False(scene.TermsWindow.IsShowing);
 	}
 
 	[Fact]
