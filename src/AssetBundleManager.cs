@@ -138,7 +138,8 @@ public static class AssetBundleManager
 			string name = bundleNames[i];
 			long size = GetAssetBundleSize(name);
 			string file = Path.Combine(CacheFolder, name);
-			if(!isCached(name)) {
+			bool cached = isCached(name);
+			if(!cached) {
 				using(UnityWebRequest www = UnityWebRequest.Get(bundleUrl + name)) {
 					UnityWebRequestAsyncOperation op = www.SendWebRequest();
 					while(!op.isDone) {
@@ -158,7 +159,10 @@ public static class AssetBundleManager
 			}
 			load(name, File.ReadAllBytes(file));
 			done += size;
-			callback(1f, i, false, null);
+			// A cached file reports nothing, so the caller counts its share once, when a later file reports.
+			if(!cached) {
+				callback(1f, i, false, null);
+			}
 		}
 		IsReady = loadedBundles.Count > 0;
 		callback(1f, bundleNames.Length - 1, true, null);
