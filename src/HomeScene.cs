@@ -1667,6 +1667,8 @@ public class HomeScene : SceneBase
             if (webApi.StatusCode != WebApiStatus.OK)
                 yield break;
 
+            AppClient.LoadPlayerUnitFavorite(this.CurrentRoom.OwnerId);
+            AppClient.LoadPlayerData(ResourceManager.PlayerData);
             if (this.favoriteButtonAnim != null)
                 this.favoriteButtonAnim.Play("ON");
         }

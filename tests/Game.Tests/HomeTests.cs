@@ -268,6 +268,7 @@ public class HomeTests
 		Obj("Arrow", f.backButton.transform);
 		f.charachangeButton = Btn("CharaChangeButton", f.transform).gameObject;
 		f.favoriteButton = Obj("FavoriteButton", f.transform);
+		f.favoriteButton.AddComponent<Animator>();
 		Btn("Button", f.favoriteButton.transform);
 		f.profileButton = Btn("ProfileButton", f.transform).gameObject;
 		f.beneObject = Obj("Bene", f.transform);
@@ -502,7 +503,7 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void ARoomsSpotTutorialIsShownOnceThenMarkedSeen()
+	public void ARoomsSpotTutorialIsShownOnceAndTheFavouriteChosenThereIsKept()
 	{
 		BootToMansion();
 		Assert.True(Host.RunUntil(() => MansionScene.Instance.IsRoomsReady));
@@ -521,13 +522,20 @@ public class HomeTests
 		Click(help.closeButton);
 		Assert.True(Host.RunUntil(() => !scene.IsActiveHelp && !scene.MansionUI.IsBusy));
 
-		// Out and in again: it is not shown a second time.
+		// The room's owner becomes the favourite.
+		var favorite = scene.footerRoot.Find("UIFooter/FavoriteButton").GetComponent<Animator>();
+		Assert.True(Host.RunUntil(() => favorite.GetCurrentAnimatorStateInfo(0).IsName("OFF")));
+		Click(scene.footerRoot.Find("UIFooter/FavoriteButton/Button").GetComponent<Button>());
+		Assert.True(Host.RunUntil(() => favorite.GetCurrentAnimatorStateInfo(0).IsName("ON")));
+
+		// Out and in again: the help is not shown a second time, and the favourite is still on.
 		scene.MansionUI.Zoom(room);
 		Assert.True(Host.RunUntil(() => !MansionScene.Instance.cam3d.IsZoom && IsIdle));
 		scene.MansionUI.Zoom(room);
 		Assert.True(Host.RunUntil(() => MansionScene.Instance.cam3d.IsZoomed && !scene.MansionUI.IsBusy));
 		Host.RunUntil(() => false, 1f);
 		Assert.False(scene.IsActiveHelp);
+		Assert.True(favorite.GetCurrentAnimatorStateInfo(0).IsName("ON"));
 	}
 
 	[Fact]
