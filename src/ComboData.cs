@@ -319,10 +319,9 @@ public class ComboData
 	{
 		if (PulseTimer > 0)
 		{
-			// The combo resolves only on the frame the timer crosses below zero. A timer that
-			// lands exactly on 0 never gets past this check, so it is never resolved.
+			// The combo resolves on the frame the timer reaches or crosses zero.
 			PulseTimer -= Engine.GameDeltaTime;
-			if (PulseTimer < 0)
+			if (PulseTimer <= 0)
 			{
 				if (IsEnemyCombo)
 				{
@@ -375,6 +374,8 @@ public class ComboData
 		// here, and ClearCombo then finds it already at zero.
 		if (!IsFollowUpCombo)
 			DealScore();
+		else
+			calculatedScore = 0;
 
 		IsFollowUpCombo = false;
 		ClearCombo();
