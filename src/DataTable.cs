@@ -100,6 +100,11 @@ public class BattleDatabase {
 		{
 			// A named sub-table is wrapped as one field of a single-element "info" array, so it
 			// lands on info[0] under that field name.
+			if (scoreConfig.info != null && scoreConfig.info.Length > 0)
+			{
+				JsonUtility.FromJsonOverwrite ("{ \"" + subTable + "\":" + json + "}", scoreConfig.info[0]);
+				return;
+			}
 			s =  "{ \"info\": [ { \"" + subTable + "\":" + json + "}]}";
         }
 
