@@ -341,7 +341,7 @@ public class Engine : EngineSingleton<Engine>
                     {
                         using (AndroidJavaObject path = activity.Call<AndroidJavaObject>("getExternalFilesDir", null))
                         {
-                            persistentDataPath_ = path.Call<string>("getCanonicalPath");
+                            persistentDataPath_ = path != null ? path.Call<string>("getCanonicalPath") : null;
                         }
                     }
                 }
