@@ -221,9 +221,10 @@ public class EngineBehaviour : MonoBehaviour
 
     public static float NormalizeSignedDegrees(float degrees)
     {
-        // This shifts the range to [-180, 180) by subtracting 180, so it also moves the angle
-        // itself: 0 becomes -180.
-        return NormalizeUnsignedDegrees(degrees) - 180;
+        // This wraps the angle into [-180, 180) without changing its direction: 0 stays 0 and
+        // 270 becomes -90.
+        float d = NormalizeUnsignedDegrees(degrees);
+        return d >= 180 ? d - 360 : d;
     }
     #endregion
     //-------------------------------------------------------------------------
@@ -358,7 +359,7 @@ public class EngineBehaviour : MonoBehaviour
     #region 処理時間測定
     public static string GetMethodName()
     {
-        return GetMethodName(1);
+        return GetMethodName(2);
     }
 
     //! メソッド名を取得
