@@ -308,7 +308,7 @@ public class GachaDatabase
 
                     // Remain is the box's unit count minus the server's drawn count for the same
                     // box id. Example: 5 units and 2 drawn leaves 3.
-                    WebApiManager.U_GashaBox box = Array.Find(response.u_gasha_box, (WebApiManager.U_GashaBox c) => { return c.gasha_box_id == m_gasha_box.gasha_box_id; });
+                    WebApiManager.U_GashaBox box = response.u_gasha_box != null ? Array.Find(response.u_gasha_box, (WebApiManager.U_GashaBox c) => { return c.gasha_box_id == m_gasha_box.gasha_box_id; }) : null;
                     if (box != null)
                     {
                         this.prizeTable.info[pos + i].Remain -= box.unit_count;
