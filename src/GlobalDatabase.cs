@@ -33,12 +33,12 @@ public class GlobalSettings
 	}
 
 	/// <summary>
-	/// Builds the four boost prices into an array indexed 0 to 3; a Price array that is already
-	/// present is never overwritten.
+	/// Builds the four boost prices into an array indexed 0 to 3; a non-empty Price array that is
+	/// already present is never overwritten.
 	/// </summary>
 	public void ConvertPrice()
 	{
-		if (this.Price == null)
+		if (this.Price == null || this.Price.Length == 0)
 		{
 			this.Price = new int[ 4 ];
 			this.Price[ 0 ] = this.Boost1Price;
