@@ -2113,7 +2113,7 @@ public class HomeScene : SceneBase
     IEnumerator openGuestRoom()
     {
         // isVisit is set before the request, so a second tap while the request is pending exits
-        // early. On a failed request this method returns with isVisit still set.
+        // early. On a failed request isVisit is cleared again before this method returns.
         if (WebApiManager.GuestPlayer != null && WebApiManager.GuestPlayer.visit_public_id > 0)
         {
             if (isVisit)
@@ -2125,7 +2125,10 @@ public class HomeScene : SceneBase
             yield return new WaitUntil(() => webApi.IsDone);
 
             if (webApi.StatusCode != WebApiStatus.OK)
+            {
+                this.isVisit = false;
                 yield break;
+            }
 
             this.visitPlayer = webApi.ResponseData.visit_player;
             this.visitPlayerRoom = webApi.ResponseData.visit_player_room;
@@ -2176,16 +2179,13 @@ public class HomeScene : SceneBase
         ulong guestId = 0UL;
         if (this.visitType == VisitType.Guest)
         {
-            var ownUnits = AppClient.GetPlayerUnitAll();
+            var ownUnits = Array.FindAll(AppClient.GetPlayerUnitAll(), u => u != this.visitPlayerRoom.unit_id);
 
             var count = ownUnits.Length;
-            // For a guest visit a random owned character is drawn, and drawing repeats until it
-            // differs from the visited room's character.
-            do
-            {
+            // For a guest visit a random owned character is drawn from those that differ from the
+            // visited room's character. With no such character, no guest is set.
+            if (count > 0)
                 guestId = ownUnits[UnityEngine.Random.Range(0, count)];
-            }
-            while (this.visitPlayerRoom.unit_id == guestId);
         }
 
         yield return this.friendRoom.Setup(this.tempRoom, this.visitPlayer, this.visitPlayerRoom, this.visitReward, guestId);

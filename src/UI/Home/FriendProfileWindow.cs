@@ -376,13 +376,14 @@ namespace UI.Home
         {
             var db = ResourceManager.CharacterDatabase;
             var owner = db.GetUnitData(room.Owner.Id);
-            var guest = db.GetUnitData(room.Guest.Id);
-            var guestTalk = db.GetCharacterBondsTalk(guest.Id);
+            var guest = room.Guest != null ? db.GetUnitData(room.Guest.Id) : null;
+            var guestTalk = guest != null ? db.GetCharacterBondsTalk(guest.Id) : null;
 
             // Each cut-in is handed a check on the other one's IsInCompleted, so the two are
-            // linked while they run.
-            uiCutIn[0].Activate(room.Owner.MainController, visitPlayer.greetings, ECharaMotion.Wait, "Neutral", 0.2f, 0f, () => uiCutIn[1].IsInCompleted);
-            uiCutIn[1].Activate(room.Guest.MainController, guestTalk, 0.6f, 0f, () => uiCutIn[0].IsInCompleted);
+            // linked while they run. A visit without a guest shows the owner's cut-in alone.
+            uiCutIn[0].Activate(room.Owner.MainController, visitPlayer.greetings, ECharaMotion.Wait, "Neutral", 0.2f, 0f, () => guest == null || uiCutIn[1].IsInCompleted);
+            if (guest != null)
+                uiCutIn[1].Activate(room.Guest.MainController, guestTalk, 0.6f, 0f, () => uiCutIn[0].IsInCompleted);
             StartCoroutine(playOwnerAnimIn(room.Owner, ECharaMotion.Wait));
             // The guest cut-in is started even when its talk is null; only the guest's animation
             // waits for a talk entry.
