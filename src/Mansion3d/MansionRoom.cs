@@ -175,6 +175,21 @@ namespace Mansion3d
 			OwnerId = (unit_id != OwnerId)? unit_id: 0;		// 同じ物が来たら解除
 			GuestId = guest_id;
 
+			// アクション終了
+			if( coAction != null ){
+				StopCoroutine( coAction );
+				coAction = null;
+			}
+			if( IsAction ) IsAction = false;
+
+			// キャラクター削除
+			for( int i=0; i<chr.Length; i++ ){
+				if( chr[i] != null ){
+					Destroy( chr[i].gameObject );
+					chr[i] = null;
+				}
+			}
+
             List<Coroutine> coLoad = new List<Coroutine>();
 			if( OwnerId > 0 ){
 				coLoad.Add( StartCoroutine( loadModel( OwnerId ) ) );
@@ -248,6 +263,7 @@ namespace Mansion3d
         {
 			if( reset ){
 				yield return ResetFurnitures();
+				curItems.Clear();
 			}
             ItemInfo data = ResourceManager.ItemDatabase.GetInfo(id);
 			if( data == null ) yield break;
