@@ -87,7 +87,7 @@ public class SceneSelect : MonoBehaviour
             if (frameCount++ > 0)
             {
                 adjustScroll(sceneId);
-                gameObject.SetActive(true);
+                SetActive(true);
             }
         }
     }
