@@ -195,9 +195,9 @@ public class StoryCardDatabase
     public bool IsCurrentEnemyBoss() {
         StoryCardInfo card = GetCurrentCard();
         if (card != null) {
-            // Passes progress.id as a mission index, so it must be within the card's MissionIds
+            // Passes progress.mission_idx as a mission index, so it must be within the card's MissionIds
             // range.
-            MissionIndex missionIndex = GetMissionIndex(card, card.progress.id);
+            MissionIndex missionIndex = GetMissionIndex(card, card.progress.mission_idx);
             if (missionIndex != null) {
                 return IsEnemyBoss(card, missionIndex);
             }
