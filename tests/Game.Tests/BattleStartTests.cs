@@ -42,6 +42,15 @@ public class BattleStartTests
 			}
 			page.helpButton = Btn("HelpButton", go.transform);
 		});
+		Prefab("DiaConsumptionWindow", go =>
+		{
+			var w = go.AddComponent<DiaConfirmWindow>();
+			w.anim = go.AddComponent<Animator>();
+			w.desc = Text("Desc", go.transform);
+			w.priceText = new[] { Text("Now", go.transform), Text("After", go.transform) };
+			w.okButton = Btn("OK", go.transform);
+			w.cancelButton = Btn("Cancel", go.transform);
+		});
 		// The stands of the leader and the sub.
 		foreach (var stand in new[] { "chara_3001_stand", "chara_3005_stand" })
 		{
@@ -75,11 +84,28 @@ public class BattleStartTests
 		Assert.Equal(mission.EnemyLevel.ToString(), page.levelText[2].text);
 		Assert.Equal(PageId.None, page.Selected);
 
-		// Start: one stamina, the server's puzzle start, then the page asks for the battle.
-		int stamina = playerData.Stamina;
-		Click(scene.footerRoot.Find("UIFooter/BattleStartButton").GetComponent<Button>());
+		// A boost ticket switched on is spent only by a start that goes through: with no stamina
+		// the refill is offered first, and declined, nothing is spent and no battle starts.
+		var startButton = scene.footerRoot.Find("UIFooter/BattleStartButton").GetComponent<Button>();
+		Click(page.itemRoot.GetChild(0).GetComponentInChildren<Button>());
+		int stamina = playerData.Stamina, tickets = playerData.BoostTicket1;
+		playerData.SetStamina(0);
+		playerData.AddDiamonds(1);
+		Click(startButton);
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<DiaConfirmWindow>() != null));
+		Host.Step();
+		Click(Object.FindObjectOfType<DiaConfirmWindow>().cancelButton);
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<DiaConfirmWindow>() == null));
+		Host.Step();
+		Assert.Equal(tickets, playerData.BoostTicket1);
+		Assert.Equal(PageId.None, page.Selected);
+		playerData.SetStamina(stamina);
+
+		// Start: one stamina and the ticket, the server's puzzle start, then the page asks for the battle.
+		Click(startButton);
 		Assert.True(Host.RunUntil(() => page.Selected == PageId.Battle));
 		Assert.Equal(stamina - 1, playerData.Stamina);
+		Assert.Equal(tickets - 1, playerData.BoostTicket1);
 		Assert.Equal(mission.EnemyId, playerData.EnemyID);
 		Assert.Equal(mission.EnemyLevel, playerData.EnemyLevel);
 		var team = playerData.UseCharaIDs.ToArray();

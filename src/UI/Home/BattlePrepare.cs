@@ -262,9 +262,9 @@ namespace UI.Home
             // and 5, and a second enemy uses 6 and 7.
             if (cur_id[k] != org_id[k])
             {
-                // Only the character and stand slots of this type are cleared. The second enemy's
-                // slots 6 and 7 are not in this range and are replaced only by being overwritten.
-                for (var i = k * 2; i <= k * 2 + 1; ++i)
+                // The character and stand slots of this type are cleared; for the enemy this also
+                // covers the second enemy's slots 6 and 7.
+                for (var i = k * 2; i <= k * 2 + (type == ModelType.Enemy ? 3 : 1); ++i)
                 {
                     if (modelObj[i] != null)
                     {
@@ -550,6 +550,15 @@ namespace UI.Home
                     coStartBattle = startBattle();
                     PlayerData playerData = ResourceManager.PlayerData;
 
+                    // Stamina is checked before any boost item is spent or the enemy and boosts
+                    // are stored. With no stamina the refill dialog opens instead; after a
+                    // confirmed refill this same branch runs again with coStartBattle cleared.
+                    if (playerData.Stamina <= 0)
+                    {
+                        StartCoroutine(lessStamina(playerData));
+                        return;
+                    }
+
                     // Use() returns true for every item, so its result has no effect here. Only
                     // items that are on are marked as consumed.
                     for (var i = 0; i < 4; ++i)
@@ -579,14 +588,6 @@ namespace UI.Home
 
                     ExpPrev = playerData.Exp;
 
-                    // Boost items have already been spent and enemy and boosts stored before
-                    // stamina is checked. With no stamina the refill dialog opens instead; after a
-                    // confirmed refill this same branch runs again with coStartBattle cleared.
-                    if (playerData.Stamina <= 0)
-                    {
-                        StartCoroutine(lessStamina(playerData));
-                        return;
-                    }
                     // One battle costs exactly one stamina point, taken locally before the server
                     // request is made.
                     playerData.SetStamina(playerData.Stamina - 1);
@@ -646,8 +647,10 @@ namespace UI.Home
                 // result only re-enables the start button.
                 if (DiaConfirmWindow.Result == 1)
                 {
+                    HomeScene.Instance.uiFooter.EnableBattleStartButton(true);
                     coStartBattle = null;
                     OnClicked(HomeScene.ButtonId.BattleStart);
+                    yield break;
                 }
             }
             else
