@@ -118,9 +118,9 @@ namespace UI.Home
             flickCtl.ChangeCurrentPage(page, true);
             listRoot.localPosition = flickCtl.Offset;
 
-            // page is never negative here, so this block always runs and leaves only the selected
-            // page active.
-            if (0 <= page)
+            // page is never negative here; when that page exists, this block leaves only the
+            // selected page active.
+            if (0 <= page && page < listPages.Count)
             {
                 len = listPages.Count;
                 for (int i = 0; i < maxpages; i++)
