@@ -114,6 +114,7 @@ namespace UI.Home
 
             // The portrait spins as a loading indicator until setId stops it.
             coRot = StartCoroutine(rot());
+            started = true;
         }
 
         IEnumerator rot()
@@ -238,12 +239,12 @@ namespace UI.Home
 
                 var spr = res.GetAsset<Sprite>();
 
-                // setId stops the spinner, so waiting until coRot is set makes sure Start has
+                // setId stops the spinner, so waiting until started is set makes sure Start has
                 // already run; otherwise Start could launch the spinner after the image was placed
                 // and leave it spinning.
                 yield return new WaitUntil(() =>
                 {
-                    return coRot != null;
+                    return started;
                 });
 
                 setId(unit_id, spr);
@@ -332,7 +333,7 @@ namespace UI.Home
                         tag[3].SetActive(true);
                         tagText[3].text = ResourceManager.TextDatabase.GetCommonText("CharacterTagInCurrentRoom");
                     }
-                    else if (System.Array.FindIndex(chrRooms, c => c.Id == Id) >= 0)
+                    else if (chrRooms != null && System.Array.FindIndex(chrRooms, c => c.Id == Id) >= 0)
                     {
                         tag[3].SetActive(true);
                         tagText[3].text = ResourceManager.TextDatabase.GetCommonText("CharacterTagInOtherRoom");
@@ -749,10 +750,10 @@ namespace UI.Home
         public IEnumerator swapmove(Vector3 a, Vector3 b)
         {
             // The move is skipped while the icon is already under dragRoot; during it the icon is
-            // lifted above the lists and returned to orgRoot at the end.
+            // lifted above the lists when dragRoot exists and returned to orgRoot at the end.
             if (dragRoot == null || transform.parent != dragRoot.transform)
             {
-                transform.SetParent(dragRoot.transform);
+                if (dragRoot != null) transform.SetParent(dragRoot.transform);
 
                 float t = 0;
                 while (t < 1)
@@ -773,5 +774,6 @@ namespace UI.Home
         }
 
         Coroutine coRot;
+        bool started;
     }
 }
