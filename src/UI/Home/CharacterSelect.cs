@@ -297,7 +297,7 @@ namespace UI.Home
 		public void OpenDetailWindow(ulong unit_id)
 		{
 			//キャラクター詳細を開く
-			if (dragIcon == null && characterDetail == null)
+			if (dragIcon == null && !IsOpenDetailWindow)
 			{
 				StartCoroutine(openCharacterDetail(unit_id));   //キャラクター詳細画面へ
 				HomeScene.Instance.OpenCharacterDetail();
@@ -364,8 +364,11 @@ namespace UI.Home
 			ResetTags();
 			// もう一度スライド & 退場演出
 			yield return slideOut();                                                    //詳細ウインドウを閉じるジャンプ
-			Destroy(characterDetail.gameObject);
-			characterDetail = null;
+			if (characterDetail != null)
+			{
+				Destroy(characterDetail.gameObject);
+				characterDetail = null;
+			}
 		}
 
 		private IEnumerator slideOut()
