@@ -35,8 +35,8 @@ namespace UI.Home
 		#endregion
 
 		/// <summary>
-		/// Indexed by (int)GachaType; slot 0 is blank and a Tutorial value would index past the
-		/// end.
+		/// Indexed by (int)GachaType; slot 0 is blank, and values past the end, such as
+		/// Tutorial, use the blank slot.
 		/// </summary>
 		static string[] titles = { string.Empty, "GachaNormal", "GachaPremium", "GachaBox"};
 		//================================
@@ -138,7 +138,8 @@ namespace UI.Home
 			yield return new WaitUntil( () => anim != null );
 
 			// タイトルを設定
-			title.text = ResourceManager.TextDatabase.GetCommonText(titles[(int)info.Type]);
+			int titleIndex = ((int)info.Type >= 0 && (int)info.Type < titles.Length) ? (int)info.Type : 0;
+			title.text = ResourceManager.TextDatabase.GetCommonText(titles[titleIndex]);
 
 			// SE
 			HomeScene.PlaySound(SoundId.SE_0050_Open);
