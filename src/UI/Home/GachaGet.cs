@@ -163,11 +163,13 @@ namespace UI.Home
 			// スキルパラメータの説明を反映	
 			// 2個目のスキル効果を持っていないタイプの場合非表示
 			skillParam[0].text		= unitInfo.SkillParamText1;
+			skillParam[1].text		= unitInfo.GetSkillDisplayParam1().ToString();
 			// A second skill type of 0 means there is no second effect, so its whole row is
 			// hidden.
 			if(unitInfo.SkillParamType2 != 0)
 			{
 				skillParam[2].text= unitInfo.SkillParamText2;
+				skillParam[3].text= unitInfo.GetSkillDisplayParam2().ToString();
 			}
 			else
 			{
