@@ -727,7 +727,7 @@ namespace UI.Home
 
 				case HomeScene.ButtonId.Back:
 					// Back only zooms out of a room; Zoom with the current room toggles it closed.
-					if(!HomeScene.Instance.IsSubWindow && cam3d.IsZoom)
+					if(!HomeScene.Instance.IsSubWindow && cam3d != null && cam3d.IsZoom)
 					{
 						Zoom(Current);
 					}
