@@ -34,6 +34,7 @@ namespace UI.Home {
         private PresentBanner[][]       banners;
         private GameObject[]            bannerList;
         private int                     page;
+        private Coroutine               setPageCo;
 
 	    private PresentBoxCutScene presentBoxCutScene;
         
@@ -114,7 +115,8 @@ namespace UI.Home {
         /// </summary>
         private void setPage( int page ) {
             this.page = page;
-            this.StartCoroutine( this.coSetPage() );
+            if( this.setPageCo != null ) { this.StopCoroutine( this.setPageCo ); }
+            this.setPageCo = this.StartCoroutine( this.coSetPage() );
 
         } /* setPage() */
 
@@ -129,6 +131,7 @@ namespace UI.Home {
             // 前もって獲得.
             if( this.boxList[this.page] == null ) {
                 yield return this.getBoxList( this.page );
+                if( this.boxList[this.page] == null ) { yield break; }
             }
             
             // ジェネレート.
