@@ -108,6 +108,7 @@ namespace UI.Home {
 
 			int		level	= data.GetSkillLevel(unitInfo.SkillLevelId, (int)exp);
 			int		prev	= level;
+			int		startSkillLevel	= unitInfo.variant.SkillLevel;
 			int		sid		= HomeScene.PlaySound(SoundId.SE_0130_GainExp, true);
 			// The step is sized so that one level's range fills in about half a second of frames,
 			// and it is recomputed after each level-up because each level has a different range.
@@ -193,6 +194,7 @@ namespace UI.Home {
 			yield return new WaitUntil(() => webApi.IsDone);
 
 			if(webApi.StatusCode != WebApiStatus.OK) {
+				unitInfo.variant.SkillLevel = startSkillLevel;
 			} else {
 				// 反映.
 				WebApiManager.ApiUnitSkillTicket.Response	e	= webApi.ResponseData;
