@@ -143,13 +143,13 @@ namespace UI.Home
             {
 
             }
-            else if (team_mass_id + 1 < missionCount)
+            else if (team_mass_id + 1 < storycardMass.Length)
             {
                 MoveTo(team_mass_id + 1, 4);
             }
             else if (Array.FindIndex(storycardMass, c => c.missionId == next_mission_id) >= 0)
             {
-                MoveTo(team_mass_id, 4);
+                MoveTo(Array.FindIndex(storycardMass, c => c.missionId == next_mission_id), 4);
             }
 
             // move is set to 1 in Setup and never lowered here, so this wait ends at once.
