@@ -330,9 +330,13 @@ namespace UI.Home
 					} else if (card.progress.mission_clear_count >= card.GetMissionCount ()) {
 						cards1.RemoveAt(idx);
 						cards1.Add(card);
+						groupIds.RemoveAt (idx);
+						groupIds.Add (card.GroupId);
 					} else if (cards1[idx].progress.mission_clear_count >= cards1[idx].GetMissionCount ()) {
 						cards1.RemoveAt(idx);
 						cards1.Add(card);
+						groupIds.RemoveAt (idx);
+						groupIds.Add (card.GroupId);
 					}
 				} else {
 					cards1.Add (card);
