@@ -191,7 +191,7 @@ namespace UI.Home
 						
 							tex = DownloadHandlerTexture.GetContent(www);
 
-							bannerTextures.Add(url, tex);
+							bannerTextures[url] = tex;
 							break;
 						}
 					}
