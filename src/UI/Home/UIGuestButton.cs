@@ -18,6 +18,7 @@ namespace UI.Home
 		private CharacterIcon	guestIcon	= null;
 		ulong unitId;
 		private System.Collections.IEnumerator	coSetIcon;
+		private GameObject	pendingIconObj	= null;
 
 		private void Start()
 		{
@@ -37,6 +38,15 @@ namespace UI.Home
 				if (guestIcon != null)
 				{
 					UnityEngine.Object.Destroy(guestIcon.gameObject);
+				}
+				if (coSetIcon != null)
+				{
+					StopCoroutine(coSetIcon);
+					if (pendingIconObj != null)
+					{
+						UnityEngine.Object.Destroy(pendingIconObj);
+					}
+					pendingIconObj = null;
 				}
 				// Kept so OnEnable can resume the load if the object was disabled midway.
 				coSetIcon = setIcon(unit_id);
@@ -58,6 +68,7 @@ namespace UI.Home
 				// Created without a parent and attached to iconRoot only after Setup finishes.
 				var iconObj		= GameObject.Instantiate(iconPrefab, null, false);
 				var icon		= iconObj.GetComponent<CharacterIcon>();
+				pendingIconObj	= iconObj;
 
 				// SetupIcon完了まで待つ
 				yield return icon.Setup(unit_id, false, 0, null);
@@ -68,6 +79,7 @@ namespace UI.Home
 
 				guestIcon				= icon;
 				guestIcon.transform.SetParent(iconRoot, false);
+				pendingIconObj	= null;
 
 				iconAnim.Play("ON");
 			}
