@@ -55,6 +55,7 @@ namespace UI
         private ModelControl AttackModel;
         private PieceTypeData AttackPieceType;
         private bool usedStartAttack;
+        private bool attackEffectPending;
 
         private int offsetIndex;
         private Vector3[] offsetList =
@@ -99,7 +100,7 @@ namespace UI
                 defeatTimer -= Engine.GameDeltaTime;
 
             // Spawning resumes only after every projectile from a standard attack has landed.
-            if (IsNormalBossAttack && IsAttackCompleted())
+            if (IsNormalBossAttack && !attackEffectPending && IsAttackCompleted())
                 ProcessStandardAttack();
 
             // Runs once: activating the effect makes the check false on later frames, and
@@ -117,7 +118,7 @@ namespace UI
             {
                 // WasActive is cleared at once so each finished skill resets its model and resumes
                 // spawning only once.
-                if (bossSkills[i].IsSkillDone && bossSkills[i].WasActive)
+                if (bossSkills[i] != null && bossSkills[i].IsSkillDone && bossSkills[i].WasActive)
                 {
                     bossSkills[i].WasActive = false;
                     if(BossData.SkillData[i].VisualUser == 1)
@@ -234,10 +235,11 @@ namespace UI
 
         private IEnumerator PlayAttackEffect()
         {
-            // IsNormalBossAttack is set here, so Update resumes spawning once the projectiles have
-            // all landed.
+            // IsNormalBossAttack is set here, and Update resumes spawning once the projectiles have
+            // been thrown and have all landed.
             Stage.TriggerBossNormalAttack();
             IsNormalBossAttack = true;
+            attackEffectPending = true;
 
             AttackModel.SetCurrentAction(ModelControl.EMotion.Action);
             AttackModel.MoveStandUp();
@@ -284,6 +286,7 @@ namespace UI
                 randomList.RemoveAt(randIndex);
                 changeNum--;
             }
+            attackEffectPending = false;
         }
 
         // 既に再生中なら役割放棄
