@@ -473,6 +473,7 @@ namespace UI
 			{
 				if(CharaList[i].SkillPrefab == null)
 				{
+					Models[i].SetChara(CharaList[i].Chara.Id);
 					continue;
 				}
 				GameObject skill = InstantiatePrefab(CharaList[i].SkillPrefab, SkillRoot);
