@@ -170,7 +170,7 @@ namespace UI
 
 						if (eyeL != null && eyeR != null && mouth != null)
 						{
-							Vector3 eyesCenter = eyeL.position + ((eyeR.position - eyeL.position));
+							Vector3 eyesCenter = eyeL.position + ((eyeR.position - eyeL.position) * 0.5f);
 							offset = eyesCenter + (mouth.position - eyesCenter) * 0.75f - transform.position;
 						}
 					}
