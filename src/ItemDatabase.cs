@@ -127,8 +127,8 @@ public class ItemInfo : ItemBase
 
 	public void ConvertPrice()
 	{
-		// The tier prices are copied only once; an array that is already set is kept.
-		if( this.Price == null )
+		// The tier prices are copied only once; a non-empty array that is already set is kept.
+		if( this.Price == null || this.Price.Length == 0 )
 		{
 			this.Price = new int[ 3 ];
 			this.Price[ 0 ] = this.Price1;
