@@ -467,7 +467,7 @@ public class ComboData
 		for (int i = 0; i < pieceList.Count; ++i)
 		{
 			PieceBase piece = pieceList[i];
-			piece.SetFoldToPos((HexSpace)null);
+			piece.SetFoldToPos(null);
 			// Each visible piece pops one FollowUpPopTime after the one before, and hidden pieces
 			// share the slot of the previous visible one. Only the first visible piece swooshes.
 			pulseTime = 0.001f + visibleCount * piece.FollowUpPopTime;
@@ -495,7 +495,7 @@ public class ComboData
 		for (int i = 0; i < pieceList.Count; ++i)
 		{
 			PieceBase piece = pieceList[i];
-			piece.SetFoldToPos((HexSpace)null);
+			piece.SetFoldToPos(null);
 			pulseTime = 0.001f + visibleCount * piece.FollowUpPopTime;
 			if (piece.IsVisible)
 				++visibleCount;

@@ -35,12 +35,12 @@ public class ChallengeInfo
 	public ChallengeInfo(WebApiManager.M_Challenge m_challenge)
 	{
 		this.challenge_id             = m_challenge.challenge_id;
-		this.challenge_period     = (ChallengePeriod)m_challenge.challenge_period;
+		this.challenge_period     = m_challenge.challenge_period;
 		this.prev_challenge_id        = m_challenge.prev_challenge_id;
 		this.description              = m_challenge.description;
-		this.day_of_week              = (ChallengeWeekId)m_challenge.day_of_week;
-		this.challenge_range          = (ChallengeRangeId)m_challenge.challenge_range;
-		this.challenge_type           = (ChallengeTypeId)m_challenge.challenge_type;
+		this.day_of_week              = m_challenge.day_of_week;
+		this.challenge_range          = m_challenge.challenge_range;
+		this.challenge_type           = m_challenge.challenge_type;
 		this.param1                   = m_challenge.param1;
 		this.param2                   = m_challenge.param2;
 		this.param3                   = m_challenge.param3;
@@ -71,8 +71,8 @@ public class ChallengeInfo
 		this.challenge_event_type_id  =  m_challenge_event.challenge_event_type_id;
 		this.prev_challenge_id        = m_challenge_event.prev_challenge_event_id;
 		this.description              = m_challenge_event.description;
-		this.challenge_range          = (ChallengeRangeId)m_challenge_event.challenge_range;
-		this.challenge_type           = (ChallengeTypeId)m_challenge_event.challenge_type;
+		this.challenge_range          = m_challenge_event.challenge_range;
+		this.challenge_type           = m_challenge_event.challenge_type;
 		this.param1                   = m_challenge_event.param1;
 		this.param2                   = m_challenge_event.param2;
 		this.param3                   = m_challenge_event.param3;

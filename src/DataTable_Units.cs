@@ -284,8 +284,8 @@ public class CharacterBonds
 
     public CharacterBonds(WebApiManager.U_Bonds u_bonds)
     {
-        this.Cid0 = (UInt64)u_bonds.chara_id_1;
-        this.Cid1 = (UInt64)u_bonds.chara_id_2;
+        this.Cid0 = u_bonds.chara_id_1;
+        this.Cid1 = u_bonds.chara_id_2;
         this.Exp = u_bonds.bonds_exp;
         this.Level = u_bonds.bonds_level;
     }

@@ -109,7 +109,7 @@ public class EngineBehaviour : MonoBehaviour
         GameObject go = null;
         if (prefab != null)
         {
-            go = GameObject.Instantiate(prefab) as GameObject;
+            go = GameObject.Instantiate(prefab);
             if (parent != null)
             {
                 go.transform.SetParent(parent.transform, worldPositionStays);

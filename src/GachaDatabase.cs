@@ -90,7 +90,7 @@ public class GachaDatabase
                 this.gachaTable.info[i] = new GachaInfo();
                 this.gachaTable.info[i].Id = m_gasha.gasha_id;
                 this.gachaTable.info[i].Name = m_gasha.gasha_name;
-                this.gachaTable.info[i].Type = (GachaType)m_gasha.gasha_type;
+                this.gachaTable.info[i].Type = m_gasha.gasha_type;
                 this.gachaTable.info[i].Coin = m_gasha.consume_coin;
                 this.gachaTable.info[i].Coin10 = m_gasha.consume_coin_multi;
                 this.gachaTable.info[i].Dia = m_gasha.consume_dia;

@@ -1950,7 +1950,7 @@ public class HomeScene : SceneBase
 
     IEnumerator openLoginBonus(int login_bonus_id)
     {
-        var type = (WebApiManager.LoginBonusType)WebApiManager.GetLoginBonusTable(login_bonus_id).login_bonus_type;
+        var type = WebApiManager.GetLoginBonusTable(login_bonus_id).login_bonus_type;
         string file = (type == WebApiManager.LoginBonusType.Daily) ? "LoginBonusWindow" : "SpecialBonusWindow";
         this.loadingLoginBonus = ResourceManager.LoadAssetAsync<GameObject>(file);
         yield return new WaitUntil(() => this.loadingLoginBonus.IsDone);

@@ -550,7 +550,7 @@ public class ItemDatabase
 				this.ticketTable.info[ i ].TicketId = response.m_gasha_ticket[ i ].gasha_ticket_id;
 				this.ticketTable.info[ i ].Name = response.m_gasha_ticket[ i ].gasha_ticket_name;
 				this.ticketTable.info[ i ].GachaId = response.m_gasha_ticket[ i ].gasha_id;
-				this.ticketTable.info[ i ].GachaType = ( GachaType )response.m_gasha_ticket[ i ].gasha_type;
+				this.ticketTable.info[ i ].GachaType = response.m_gasha_ticket[ i ].gasha_type;
 				// Throws if the end date cannot be parsed; the new ticketTable is already in place
 				// when that happens.
 				this.ticketTable.info[ i ].EndTime = AppClient.GetUnixSeconds( DateTime.Parse( response.m_gasha_ticket[ i ].ed_date ) );

@@ -73,7 +73,7 @@ public class ResourceManager : EngineSingleton<ResourceManager> {
 	//-------------------------------------------------------------
 	public static T LoadAsset<T>(string resource, bool builtinOnly = false) where T : UnityEngine.Object {
 		if(string.IsNullOrEmpty(resource)) {
-			return (T)null;
+			return null;
 		}
 		if(AssetBundleManager.IsReady && builtinOnly == false) {
 			T asset = AssetBundleManager.GetAsset<T>(resource);

@@ -50,7 +50,7 @@ public class SceneSelect : MonoBehaviour
         for (int i = 0; i < sceneNames.Length; i++)
         {
             // プレハブからインスタンスを生成
-            GameObject btn = Instantiate(btnPrefab) as GameObject;
+            GameObject btn = Instantiate(btnPrefab);
 
             // 親オブジェクトを設定
             btn.transform.SetParent(scrollContent, false);

@@ -111,7 +111,7 @@ namespace UI.Home
             }
             else
             {
-                var res = (WebApiManager.ApiFriendFollowIds.Response)webApi.ResponseData;
+                var res = webApi.ResponseData;
                 follow_count = res.follow_count;
                 follow_ids = res.follow_ids;
             }
@@ -152,7 +152,7 @@ namespace UI.Home
                 {
                     listRoot.SetActive(true);
 
-                    var res = (WebApiManager.ApiFriendFollowList.Response)webApi.ResponseData;
+                    var res = webApi.ResponseData;
                     // Loops up to follow_count, not the length of u_follow, so the response must
                     // hold at least that many entries or indexing goes out of range.
                     for (int i = 0; i < follow_count; i++)
@@ -198,7 +198,7 @@ namespace UI.Home
             }
             else
             {
-                var res = (WebApiManager.ApiFriendFollowerIds.Response)webApi.ResponseData;
+                var res = webApi.ResponseData;
                 follower_count = res.follower_count;
                 follower_ids = res.follower_ids;
             }
@@ -236,7 +236,7 @@ namespace UI.Home
                 {
                     listRoot.SetActive(true);
 
-                    var res = (WebApiManager.ApiFriendFollowerList.Response)webApi.ResponseData;
+                    var res = webApi.ResponseData;
                     for (int i = 0; i < follower_count; i++)
                     {
                         GameObject obj = Instantiate(friendBannerPrefab, bannerRoot.transform, false);

@@ -186,7 +186,7 @@ namespace UI.Home
 								list[k].rate	= rate;
 								// Sorting by category first, then unit id; the multiplier keeps
 								// ids below 100000000 from reaching the next category.
-								list[k].order	= (((ulong)categorys[j].sort_no) * 100000000) + list[k].UnitId;
+								list[k].order	= (categorys[j].sort_no * 100000000) + list[k].UnitId;
 							}
 						}
 					}

@@ -265,7 +265,7 @@ namespace UI.Home {
                 // mansion level.
                 for( int i=0; i<this.boxList[0].Length; ++i ) {
                     var box = this.boxList[0][i];
-                    switch( (RewardTypeId)box.reward_type ) {
+                    switch( box.reward_type ) {
                     case RewardTypeId.Unit:
                     case RewardTypeId.Item:
                     case RewardTypeId.Stamina:
@@ -407,7 +407,7 @@ namespace UI.Home {
             } else if( banner != null && banner.item_id > 0 ) {
 	            HomeScene.Instance.uiHeader.rank.ForceUpdate();
                 
-	            var res = ResourceManager.ItemDatabase.GetInfo( (int)banner.item_id );
+	            var res = ResourceManager.ItemDatabase.GetInfo( banner.item_id );
 	            desc = string.Format(  ResourceManager.TextDatabase.GetCommonText("PresentBoxSingleSuccess3"), res.Name, res.MansionExp );
 	            
             // バナーにアイテムID未設定のとき（フレーム画像ボタン、TOPボタン押下時）
