@@ -93,8 +93,7 @@ public partial class AppSettings
 		public CharacterItem FindData( ulong id )
 		{
 			if( id >= 10000 ) id /= 10000;
-			CharacterItem find = Array.Find( items, c => c.Cid == id );
-			return find;
+			return Array.Find( items, c => c.Cid == id );
 
 		}
  

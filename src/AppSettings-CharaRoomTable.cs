@@ -64,8 +64,7 @@ public partial class AppSettings
 
 		public CharacterRoom FindData( int room )
 		{
-			CharacterRoom find = Array.Find( rooms, c => c.Room == room );
-			return find;
+			return Array.Find( rooms, c => c.Room == room );
 
 		}
 

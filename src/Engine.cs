@@ -321,8 +321,7 @@ public class Engine : EngineSingleton<Engine>
 
     static string GetGlExtensions()
     {
-        var allExtensions = string.Empty;
-        return allExtensions;
+        return string.Empty;
     }
 
     static string persistentDataPath_ = null;

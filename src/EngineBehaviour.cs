@@ -215,8 +215,7 @@ public class EngineBehaviour : MonoBehaviour
         // The angle is quantised to 1/65536 of a turn and wrapped into [0, 360); for example, -90
         // becomes 270 and 450 becomes 90.
         int d = (int)(degrees / 360 * 65536) & 0xffff;
-        float ret = (float)d / 65536 * 360;
-        return ret;
+        return (float)d / 65536 * 360;
     }
 
     public static float NormalizeSignedDegrees(float degrees)

@@ -295,9 +295,7 @@ namespace UI {
 
 		public bool IsBack()
 		{
-			bool isUp = InputManager.GetKeyUp( KeyCode.Escape );
-
-			return isUp;
+			return InputManager.GetKeyUp( KeyCode.Escape );
 		}
 
 		public bool IsSelectButton()
