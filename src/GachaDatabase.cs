@@ -258,22 +258,22 @@ public class GachaDatabase
     {
         // A null lottery or box list counts as zero entries; if both are empty the old prize table
         // is kept and false is returned.
-        int num1 = response.m_gasha_lottery != null ? response.m_gasha_lottery.Length : 0;
-        int num2 = response.m_gasha_box != null ? response.m_gasha_box.Length : 0;
-        int num3 = num1 + num2;
-        if (num3 > 0)
+        int lotteryCount = response.m_gasha_lottery != null ? response.m_gasha_lottery.Length : 0;
+        int boxCount = response.m_gasha_box != null ? response.m_gasha_box.Length : 0;
+        int totalCount = lotteryCount + boxCount;
+        if (totalCount > 0)
         {
             WebApiManager.M_GashaCategory[] gashaCategories = response.m_gasha_category;
 
             this.prizeTable = new prize();
             // Lottery entries fill the front of the array and box entries follow, starting at pos.
-            this.prizeTable.info = new PrizeInfo[num3];
+            this.prizeTable.info = new PrizeInfo[totalCount];
 
             int pos = 0;
 
-            if (num1 > 0)
+            if (lotteryCount > 0)
             {
-                for (int i = 0; i < num1; i++)
+                for (int i = 0; i < lotteryCount; i++)
                 {
                     WebApiManager.M_GashaLottery m_gasha_lottery = response.m_gasha_lottery[i];
                     this.prizeTable.info[pos + i] = new PrizeInfo();
@@ -292,12 +292,12 @@ public class GachaDatabase
                     }
                 }
 
-                pos += num1;
+                pos += lotteryCount;
             }
 
-            if (num2 > 0)
+            if (boxCount > 0)
             {
-                for (int i = 0; i < num2; i++)
+                for (int i = 0; i < boxCount; i++)
                 {
                     WebApiManager.M_GashaBox m_gasha_box = response.m_gasha_box[i];
                     this.prizeTable.info[pos + i] = new PrizeInfo();
@@ -328,18 +328,18 @@ public class GachaDatabase
     {
         // The tutorial response has no lottery entries, so only boxes are loaded and no drawn
         // counts are subtracted.
-        int num1 = 0;
-        int num2 = response.m_gasha_box != null ? response.m_gasha_box.Length : 0;
-        int num3 = num1 + num2;
-        if (num3 > 0)
+        int lotteryCount = 0;
+        int boxCount = response.m_gasha_box != null ? response.m_gasha_box.Length : 0;
+        int totalCount = lotteryCount + boxCount;
+        if (totalCount > 0)
         {
             this.prizeTable = new prize();
-            this.prizeTable.info = new PrizeInfo[num3];
+            this.prizeTable.info = new PrizeInfo[totalCount];
 
             int pos = 0;
-            if (num2 > 0)
+            if (boxCount > 0)
             {
-                for (int i = 0; i < num2; i++)
+                for (int i = 0; i < boxCount; i++)
                 {
                     WebApiManager.M_GashaBox m_gasha_box = response.m_gasha_box[i];
                     this.prizeTable.info[pos + i] = new PrizeInfo();

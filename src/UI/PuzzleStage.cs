@@ -2022,28 +2022,28 @@ namespace UI
 
 		public void OrderList(List<HexSpace> list)
 		{
-			int num = -1;
-			float num2 = -1;
+			int bestIndex = -1;
+			float bestKey = -1;
 			List<HexSpace> tmpList = new List<HexSpace>(list);
 			list.Clear();
 			while(tmpList.Count > 0)
 			{
-				num = -1;
-				num2 = -1;
+				bestIndex = -1;
+				bestKey = -1;
 				for(int i = tmpList.Count - 1; i >= 0; i--)
 				{
 					// Sort key x + y·(x + 1); smallest first. (0,3) gives 3 and (1,2) gives 5, so
 					// (0,3) comes first. The strict comparison in a backward loop keeps the higher
 					// index on ties.
-					float num3 = tmpList[i].Position.x + (tmpList[i].Position.y * (tmpList[i].Position.x + 1));
-					if(num == -1 || num2 > num3)
+					float key = tmpList[i].Position.x + (tmpList[i].Position.y * (tmpList[i].Position.x + 1));
+					if(bestIndex == -1 || bestKey > key)
 					{
-						num = i;
-						num2 = num3;
+						bestIndex = i;
+						bestKey = key;
 					}
 				}
-				list.Add(tmpList[num]);
-				tmpList.RemoveAt(num);
+				list.Add(tmpList[bestIndex]);
+				tmpList.RemoveAt(bestIndex);
 			}
 		}
 
@@ -5191,11 +5191,11 @@ namespace UI
 				yield return waitFor;
 			}
 			float savedTimeScale = 1f;
-			var obj2 = loader.GetAsset<GameObject>();
-			if(obj2 != null)
+			var popupPrefab = loader.GetAsset<GameObject>();
+			if(popupPrefab != null)
 			{
-				var obj3 = InstantiateUiPrefab(obj2, true);
-				popup = obj3.GetComponent<TutorialPopup>();
+				var popupObj = InstantiateUiPrefab(popupPrefab, true);
+				popup = popupObj.GetComponent<TutorialPopup>();
 
 				//Time.timeScaleが0の状態で復帰するとFPSが下がる為、0以外の値を保存しておく
 				if(Time.timeScale != 0f)
@@ -5219,7 +5219,7 @@ namespace UI
 
 				Time.timeScale = savedTimeScale;
 
-				Destroy(obj3);
+				Destroy(popupObj);
 			}
 			else
 			{
