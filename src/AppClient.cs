@@ -837,7 +837,7 @@ public class AppClient : EngineSingleton<AppClient>
 
 		var pd = ResourceManager.PlayerData;
 		// Ticking stops at 5 stamina.
-		if ( pd == null || pd.Stamina >= 5 ) { return; }
+		if ( pd == null || pd.Stamina >= PlayerData.MaxHeart ) { return; }
 
 		int oldStamina = pd.Stamina;
 		pd.TickStaminaTimer();

@@ -87,7 +87,7 @@ public partial class AppSettings
 				for( int i=0; i < Ids.Length; i++ )
 				{
 					// Keeps only IDs above 100000. If none remain, the defaults are restored.
-					if( Ids[i] >= 100000 && Ids[i] != 100000 )
+					if( Ids[i] >= ItemId.MIN && Ids[i] != ItemId.BLANK_ROOM_WALLPAPER )
 					{
 						list.Add( Ids[i] );
 					}
@@ -141,7 +141,7 @@ public partial class AppSettings
 			}
 			int count = list.Count;
 			if (count == 0) {
-				return 100000;
+				return ItemId.BLANK_ROOM_WALLPAPER;
 			}
 			int n = UnityEngine.Random.Range(0, count);
 			return list[n];

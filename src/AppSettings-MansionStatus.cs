@@ -76,7 +76,7 @@ public partial class AppSettings
 				Level = 1;
 			}
 			if( Rooms == null ) {
-				Rooms = new RoomStatus[ MAX_FLOORS * 8 ];
+				Rooms = new RoomStatus[ MAX_FLOORS * MAX_ROOMS_PER_FLOOR ];
 			}
 
 			Open( 101 );
@@ -170,14 +170,14 @@ public partial class AppSettings
 			for( int f=0; f<rooms.Length; ++f ){
 				rooms[f] = 0;
 				for (int r=0; r<MAX_ROOMS_PER_FLOOR; r++) {
-					if (Rooms[f*8+r] >= RoomStatus.Opened) {
+					if (Rooms[f*MAX_ROOMS_PER_FLOOR+r] >= RoomStatus.Opened) {
 						rooms[f]++;
 					}
 				}
 			}
-			if (rooms[1] >= 8) {
+			if (rooms[1] >= MAX_ROOMS_PER_FLOOR) {
 				Floor = 3;
-			} else if (rooms[0] >= 8) {
+			} else if (rooms[0] >= MAX_ROOMS_PER_FLOOR) {
 				Floor = 2;
 			} else {
 				Floor = 1;
@@ -200,8 +200,8 @@ public partial class AppSettings
 			Level = AppClient.GetMansionLevelByExp( Exp );
 			for (int i=0; i<Rooms.Length; i++) {
 				Rooms[i] = RoomStatus.Opened;
-				int floor = 1 + (i/8);
-				int room = 1 + (i%8);
+				int floor = 1 + (i/MAX_ROOMS_PER_FLOOR);
+				int room = 1 + (i%MAX_ROOMS_PER_FLOOR);
 				int roomNo = floor*100+room;
 				SetMansionState( roomNo, Mansion3d.MansionRoom.RoomState.None );
 			}

@@ -630,11 +630,11 @@ public class HomeScene : SceneBase
 
         Canvas c = baseRoot.parent.GetComponent<Canvas>();
         if (c != null)
-            c.sortingLayerID = -563598801;
+            c.sortingLayerID = SortingLayerID.UiOverlay;
 
         c = fadeRoot.GetComponent<Canvas>();
         if (c != null)
-            c.sortingLayerID = 1951900221;
+            c.sortingLayerID = SortingLayerID.UiFadeEx;
 
         this.loadCueSheet();
 
@@ -1785,7 +1785,7 @@ public class HomeScene : SceneBase
         var playerData = ResourceManager.PlayerData;
 
         // A stamina of 5 or more is treated as full, so only a warning is shown.
-        if (playerData.Stamina >= 5)
+        if (playerData.Stamina >= PlayerData.MaxHeart)
         {
             string text = string.Format(ResourceManager.TextDatabase.GetCommonText("StaminaFullWarning"));
             var info = new UI.DialogInfo(text, 1);

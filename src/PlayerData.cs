@@ -99,7 +99,7 @@ public class PlayerData
 	{
 		// The timer restarts only when stamina drops from 5 or more to below 5, so spending while
 		// already below 5 keeps the recovery already under way.
-		if( stamina < 5 && Stamina >= 5 )
+		if( stamina < MaxHeart && Stamina >= MaxHeart )
 		{
 			ResetStaminaTimer();
 		}
@@ -115,7 +115,7 @@ public class PlayerData
 		{
 			// Natural recovery stops at 5 even though MaxStamina is 104; stamina above 5 comes
 			// only from SetStamina or AddStamina.
-			if( Stamina >= 5 )
+			if( Stamina >= MaxHeart )
 			{
 				break;
 			}

@@ -127,7 +127,7 @@ namespace Mansion3d
 			curItems = new List<int>();
 			if( OwnerId == 0 ){
 				// With no owner, the room shows just the plain wallpaper.
-				orgItems.Add( 100000 );		// デフォルト（デフォルト・無地壁紙）
+				orgItems.Add( ItemId.BLANK_ROOM_WALLPAPER );		// デフォルト（デフォルト・無地壁紙）
 			}else {
 				CharacterItem charaItem = AppClient.GetCharacterItem( OwnerId );
 				if( charaItem != null ){
@@ -135,13 +135,13 @@ namespace Mansion3d
 						orgItems.AddRange( charaItem.Items );
 						// 壁紙無ければ最初の壁が無地壁紙扱い
 						if( orgItems.FindIndex( c => ResourceManager.ItemDatabase.GetCategory(c) == ItemCategory.Wallpaper ) < 0 ){
-							orgItems.Add( 100000 );
+							orgItems.Add( ItemId.BLANK_ROOM_WALLPAPER );
 						}
 					}else{
-						orgItems.Add( 100000 );
+						orgItems.Add( ItemId.BLANK_ROOM_WALLPAPER );
 					}
 				}else{
-					orgItems.Add( 100000 );
+					orgItems.Add( ItemId.BLANK_ROOM_WALLPAPER );
 				}
 			}
 
@@ -273,7 +273,7 @@ namespace Mansion3d
 				ObjInfo info = furnitureList.Find( c => c.id == id );
 				// Selecting the wallpaper that is already applied reverts to the plain wallpaper
 				// 100000 instead of leaving the wall empty.
-				if( info != null ) yield return changeWallpaper( 100000 );
+				if( info != null ) yield return changeWallpaper( ItemId.BLANK_ROOM_WALLPAPER );
 				else yield return changeWallpaper( data.Id );
 			}else {
 				// 現在リストから検索（見付かったら解除）
@@ -396,7 +396,7 @@ namespace Mansion3d
 			orgItems = new List<int>( curItems );
 
 			// リモートでも保存
-			var webApi = WebApiManager.StartApiRoomItem( OwnerId, curItems.FindAll( c => c != 100000 ).ToArray() );
+			var webApi = WebApiManager.StartApiRoomItem( OwnerId, curItems.FindAll( c => c != ItemId.BLANK_ROOM_WALLPAPER ).ToArray() );
 			yield return new WaitUntil( () => webApi.IsDone );
 
 			if( webApi.StatusCode != WebApiStatus.OK ){
@@ -424,7 +424,7 @@ namespace Mansion3d
 		// 家具初期化
 		public IEnumerator ResetFurnitures()
 		{
-			yield return changeWallpaper( 100000 );
+			yield return changeWallpaper( ItemId.BLANK_ROOM_WALLPAPER );
 			// curItems is not cleared here. Callers follow up with setupModels, which rebuilds it.
 			int len = furnitureList.Count;
 			for( int i=0; i<len; i++ ){
