@@ -18,7 +18,7 @@ namespace UI.Home {
         
         private IEnumerator Start() {
 
-            // 部屋のロック解除アニメーション待ち #6903.
+            // 部屋のロック解除アニメーション待ち.
             HomeScene.PlaySound( SoundId.SE_0170_VeryHappy );
             this.anim.Play( "IN" );
             // One frame is skipped so the animator has switched to IN before its progress is read.
