@@ -135,7 +135,7 @@ public class HomeTests
 			m.coinAnim = Anim("CoinAnim", go.transform);
 			m.expParticlePrefab = Template("ExpParticle", p => p.AddComponent<ParticleSystem>());
 		});
-		foreach (var side in new[] { "CutIn_Left", "CutIn_Right" })
+		foreach (var side in new[] { "CutIn_Left", "CutIn_Right", "CutIn_FriendRoom" })
 			Prefab(side, go =>
 			{
 				var c = go.AddComponent<UICutIn>();
@@ -1123,6 +1123,53 @@ public class HomeTests
 		var kept = TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData;
 		Assert.Equal((coins + 100, 470UL), (kept.u_player.coin, kept.u_player.mansion_exp));
 		Assert.Equal(0, kept.u_room.Single(r => r.room_no == 102).bonds_event_id);
+	}
+
+	[Fact]
+	public void AGuestVisitToARoomOfThePlayersOnlyCharacterGoesOnWithoutAGuest()
+	{
+		BootToMansion();
+		Prefab("FriendRoom", go =>
+		{
+			var f = go.AddComponent<FriendRoom>();
+			f.CutinRoots = new[] { Obj("CutinLeft", go.transform).transform, Obj("CutinRight", go.transform).transform };
+			f.nameText = Text("Name", go.transform);
+		});
+		Prefab("mansion_friendroom", go =>
+		{
+			var room = go.AddComponent<MansionRoom>();
+			room.trs = new[] { Obj("Owner", go.transform).transform, Obj("Guest", go.transform).transform, Obj("Special", go.transform).transform };
+			room.chr = new Character[2];
+			Add<SkinnedMeshRenderer>("Wall", go.transform);
+		});
+		// The player owns only the character of the visited room, so none is left to be the guest.
+		AppClient.LoadPlayerUnits(new[] { new WebApiManager.U_Unit { unit_id = 20010000 } });
+		Assert.Equal(new[] { 20010000UL }, AppClient.GetPlayerUnitAll());
+		Assert.Equal(210987654321, WebApiManager.GuestPlayer.visit_public_id);
+		int coins = ResourceManager.PlayerData.Coins;
+
+		// The visit still opens the room, with its owner and no guest.
+		scene.OnClicked(HomeScene.ButtonId.GuestButton);
+		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<FriendRoom>() is FriendRoom f && f.CutinRoots[0].GetComponentInChildren<UICutIn>() is UICutIn c && c.IsInCompleted));
+		var friendRoom = UnityEngine.Object.FindObjectOfType<FriendRoom>();
+		var room = UnityEngine.Object.FindObjectsOfType<MansionRoom>().Single(r => r.transform.parent == MansionScene.Instance.transform);
+		Assert.Equal(20010000UL, room.Owner.Id);
+		Assert.Null(room.Guest);
+		Assert.Equal(0UL, room.GuestId);
+		Assert.Equal("Friend", friendRoom.nameText.text);
+
+		// Only the owner's cut-in plays; a tap ends it, then the visit's reward is shown.
+		var owner = friendRoom.CutinRoots[0].GetComponentInChildren<UICutIn>();
+		Assert.Equal(1, owner.charaRoot.childCount);
+		Assert.False(friendRoom.CutinRoots[1].GetComponentInChildren<UICutIn>(true).gameObject.activeSelf);
+		Tap();
+		AnswerDialog(2);
+
+		// The visit ends (its flag is cleared with it) with the friend room's panel in and the frame open to clicks.
+		Assert.True(Host.RunUntil(() => scene.LastFrameAnimName == "FriendRoom" && !scene.IsFrameAnimClosing));
+		Assert.True(scene.IsFriendRoom);
+		Assert.False(owner.IsPlaying);
+		Assert.Equal(coins + 300, ResourceManager.PlayerData.Coins);
 	}
 
 	[Fact]
