@@ -182,13 +182,7 @@ namespace Mansion3d
 			}
 			if( IsAction ) IsAction = false;
 
-			// キャラクター削除
-			for( int i=0; i<chr.Length; i++ ){
-				if( chr[i] != null ){
-					Destroy( chr[i].gameObject );
-					chr[i] = null;
-				}
-			}
+			destroyCharacters();
 
             List<Coroutine> coLoad = new List<Coroutine>();
 			if( OwnerId > 0 ){
@@ -205,6 +199,17 @@ namespace Mansion3d
 			}
 		}
 
+		// キャラクター削除
+		private void destroyCharacters()
+		{
+			for( int i=0; i<chr.Length; i++ ){
+				if( chr[i] != null ){
+					Destroy( chr[i].gameObject );
+					chr[i] = null;
+				}
+			}
+		}
+
 		// オーナー指定でのロード
 		public IEnumerator ChangeOwner( ulong unit_id, ulong guest_id=0, bool save=true, System.Action callback=null )
 		{
@@ -213,13 +218,7 @@ namespace Mansion3d
 			coAction = null;
 			if( IsAction ) IsAction = false;
 
-			// キャラクター削除
-			for( int i=0; i<chr.Length; i++ ){
-				if( chr[i] != null ){
-					Destroy( chr[i].gameObject );
-					chr[i] = null;
-				}
-			}
+			destroyCharacters();
 
 			// 家具削除
 			yield return ResetFurnitures();
