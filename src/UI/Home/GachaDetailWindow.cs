@@ -138,7 +138,7 @@ namespace UI.Home
 			yield return new WaitUntil( () => anim != null );
 
 			// タイトルを設定
-			int titleIndex = ((int)info.Type >= 0 && (int)info.Type < titles.Length) ? (int)info.Type : 0;
+			int titleIndex = (int)info.Type < titles.Length ? (int)info.Type : 0;
 			title.text = ResourceManager.TextDatabase.GetCommonText(titles[titleIndex]);
 
 			// SE
