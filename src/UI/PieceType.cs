@@ -69,9 +69,8 @@ namespace UI
 
 		public bool IsSameAs( PuzzleChara chara, PieceTypeData data )
 		{
-			// This returns true when either the character or the data is the same. Two tiles with
-			// no data are therefore always the same.
-			if (Chara == chara) return true;
+			// Both the character and the data must be the same.
+			if (Chara != chara) return false;
 			if (PieceData == data) return true;
 
 			return false;
@@ -685,18 +684,17 @@ namespace UI
 				}
 			}
 
+			// The visual prefab's instance goes with its components, the model's included.
 			if (VisualData != null)
 			{
-				GameObject.DestroyImmediate( VisualData );
+				GameObject.DestroyImmediate( VisualData.gameObject );
 				VisualData = null;
 			}
 
 			if (VisualModel != null)
 			{
 				VisualModel.gameObject.SetActive( false );
-				// Only the component is destroyed, and its GameObject is deactivated. Without
-				// that, the model would stay on screen.
-				GameObject.DestroyImmediate( VisualModel );
+				GameObject.DestroyImmediate( VisualModel.gameObject );
 				VisualModel = null;
 			}
 		}
@@ -852,20 +850,17 @@ namespace UI
 						if (combos[i].ContainsBlock(adjacentSpaces[j]) == true)
 						{
 							// checkedSpaces keeps one neighbour from scoring again on every frame
-							// while it stays in a combo. It is removed once it leaves, so a later
-							// combo on the same space counts again.
+							// while it stays in a combo. It is removed once no pulsing combo holds
+							// it, so a later combo on the same space counts again.
 							if (checkedSpaces.Contains(adjacentSpaces[j]) == false)
 							{
 								checkedSpaces.Add( adjacentSpaces[j] );
 								++workParamA;
 							}
 						}
-						else if (checkedSpaces.Contains(adjacentSpaces[j]) == true)
-						{
-							checkedSpaces.Remove( adjacentSpaces[j] );
-						}
 					}
 				}
+				checkedSpaces.RemoveAll( space => combos.Exists( combo => combo.IsPulsing && combo.ContainsBlock(space) ) == false );
 			}
 
 			IsPlayingEffect = true;
@@ -1083,7 +1078,7 @@ namespace UI
 			{
 				PieceBase piece = bombList[i].AssignedPiece;
 				// An empty space in the shape is filled from the free-piece pool. If the pool
-				// returns null, piece stays null and the SetPanel call below would be on null.
+				// returns null, the space stays empty.
 				if (piece == null)
 				{
 					piece = Stage.GetFreePiece();
@@ -1092,6 +1087,8 @@ namespace UI
 						bombList[i].SetPiece( piece, true, true );
 						piece.StartShow();
 					}
+					else
+						continue;
 				}
 
 				// A follow-up combo that is not finished is cancelled before its tiles are

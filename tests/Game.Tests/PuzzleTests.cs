@@ -525,6 +525,51 @@ public class PuzzleTests
 		Assert.True(Host.RunUntil(() => stage.HexList.Count(s => s.AssignedPiece.PieceType.PieceData?.PieceTypeId == enemy.AttackPieceType) == enemy.AttackPower, 20f));
 	}
 
+	// A pulsing combo over the given board cells, as the stage makes one for a match.
+	static ComboData PulsingCombo(PuzzleStage stage, params int[] cells)
+	{
+		var combo = stage.GetAvailableComboData();
+		combo.Reset();
+		combo.AddToBlockList(cells.Select(i => stage.HexList[i]).ToList());
+		combo.SetPulsing(true);
+		return combo;
+	}
+
+	[Fact]
+	public void ADurableTileCountsEachNeighbourOnceAComboAndTurnsIntoABombWithoutItsOldLook()
+	{
+		var stage = StartStage(1000000);
+		FillBoard(stage, Board);
+		// The boss's attack piece, with three hits to take.
+		var durable = JsonUtility.FromJson<PieceTypeData>(JsonUtility.ToJson(ResourceManager.CharacterDatabase.GetPiece(2)));
+		durable.ConstantParamA = 300;
+		var tile = stage.HexList[14].AssignedPiece;
+		tile.SetPanel(null, durable);
+		Func<string, int> looks = name => tile.GetComponentsInChildren<Transform>(true).Count(t => t.name.StartsWith(name));
+		Assert.Equal(1, looks("piece_enemy"));
+
+		// One combo holds the left neighbour and another pulses far away: one hit, however long they pulse.
+		var near = PulsingCombo(stage, 13);
+		var far = PulsingCombo(stage, 35);
+		Host.RunUntil(() => false, 2f);
+		Assert.Equal(2, tile.PieceType.PieceData.PieceTypeId);
+		near.Reset();
+		far.Reset();
+
+		// Once no combo holds the neighbour, each later combo on it is a hit of its own.
+		for (int hit = 2; hit <= 3; hit++)
+		{
+			Host.Step();
+			Assert.Equal(2, tile.PieceType.PieceData.PieceTypeId);
+			near = PulsingCombo(stage, 13);
+			Host.Step();
+			near.Reset();
+		}
+		Assert.True(Host.RunUntil(() => tile.PieceType.PieceData.PieceTypeId == 1));
+		Assert.Equal(0, looks("piece_enemy"));
+		Assert.Equal(1, looks("piece_bomb"));
+	}
+
 	[Fact]
 	public void BossLifeAtZeroGivesAWin()
 	{
