@@ -76,9 +76,9 @@ public class HomeTests
 	}
 
 	// Boots and closes the login bonus the server has for the player, up to the idle mansion.
-	internal static void BootToMansion()
+	internal static void BootToMansion(Action morePrefabs = null)
 	{
-		Boot();
+		Boot(morePrefabs: morePrefabs);
 		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoginBonusWindow>() is LoginBonusWindow w && w.IsReady));
 		Click(UnityEngine.Object.FindObjectOfType<LoginBonusWindow>().closeButton);
 		Assert.True(Host.RunUntil(() => IsIdle));
@@ -382,6 +382,18 @@ public class HomeTests
 		Assert.False(room.IsOwnerChanged());
 	}
 
+	// Zooms into the room and closes the help that its first visit shows.
+	static MansionRoom ZoomIntoRoom(int roomId)
+	{
+		Assert.True(Host.RunUntil(() => MansionScene.Instance.IsRoomsReady));
+		var room = MansionScene.Instance.FindRoom(roomId);
+		scene.MansionUI.Zoom(room);
+		Assert.True(Host.RunUntil(() => scene.IsActiveHelp));
+		Click(UnityEngine.Object.FindObjectOfType<UI.TutorialPopup>().closeButton);
+		Assert.True(Host.RunUntil(() => !scene.IsActiveHelp && !scene.MansionUI.IsBusy));
+		return room;
+	}
+
 	[Fact]
 	public void ARoomsOwnerIsChosenFromTheCharacterListAndKept()
 	{
@@ -393,12 +405,7 @@ public class HomeTests
 			change.arrowButton = new[] { Add<ButtonEx>("Left", go.transform), Add<ButtonEx>("Right", go.transform) };
 		});
 		Prefab("CharacterListArea", go => go.AddComponent<CharacterListPanel>().iconRoots = Enumerable.Range(0, 10).Select(i => Obj("Slot" + i, go.transform).transform).ToArray());
-		Assert.True(Host.RunUntil(() => MansionScene.Instance.IsRoomsReady));
-		var room = MansionScene.Instance.FindRoom(101);
-		scene.MansionUI.Zoom(room);
-		Assert.True(Host.RunUntil(() => scene.IsActiveHelp));
-		Click(UnityEngine.Object.FindObjectOfType<UI.TutorialPopup>().closeButton);
-		Assert.True(Host.RunUntil(() => !scene.IsActiveHelp && !scene.MansionUI.IsBusy));
+		var room = ZoomIntoRoom(101);
 
 		// The list shows an icon per unit, and its help the first time, once the icons are loaded.
 		Click(scene.footerRoot.Find("UIFooter/CharaChangeButton").GetComponent<Button>());
@@ -601,6 +608,73 @@ public class HomeTests
 		var kept = TestServer.Run(WebApiManager.StartApiPlayer()).ResponseData.u_player;
 		Assert.Equal((10, 600UL, 4), (kept.shopping_point, kept.mansion_exp, kept.mansion_level));
 		Assert.Equal("Player", kept.player_name);
+	}
+
+	[Fact]
+	public void ASpecialItemTappedInTheFurnitureListIsPlacedAndDescribed()
+	{
+		BootToMansion(() => Prefab("FurnitureIcon", go =>
+		{
+			var icon = go.AddComponent<ItemIcon>();
+			icon.image = Add<Image>("Image", go.transform);
+			icon.frameRoot = Obj("Frame", go.transform).transform;
+			icon.tagPlaced = Obj("Placed", go.transform);
+			icon.tagPrice = Obj("Price", go.transform);
+			icon.tagCategory = Obj("Category", go.transform);
+		}));
+		Prefab("FurnitureList", go =>
+		{
+			var list = go.AddComponent<FurnitureChange>();
+			list.listRoot = Obj("List", go.transform).transform;
+			list.detailObj = Obj("Detail", go.transform);
+			list.descText = Text("Desc", list.detailObj.transform);
+			list.descImage = Add<Image>("Thumbnail", list.detailObj.transform);
+			list.tabButton = Enumerable.Range(0, 6).Select(i => Btn("Tab" + i, go.transform)).ToArray();
+			list.tabText = list.tabButton.Select(b => Text("Text", b.transform)).ToArray();
+			list.tabAnim = list.tabButton.Select(b => b.gameObject.AddComponent<Animator>()).ToArray();
+			list.layoutButton = Btn("Layout", go.transform);
+			list.groupText = Text("Group", Obj("GroupRoot", go.transform).transform);
+			list.arrowButton = new[] { Add<ButtonEx>("Left", go.transform), Add<ButtonEx>("Right", go.transform) };
+			list.scrollBar = Add<Scrollbar>("Scroll", go.transform);
+			list.listAreaPrefab = Template("FurnitureListArea", area =>
+			{
+				var panel = area.AddComponent<ItemListPanel>();
+				panel.trs = Enumerable.Range(0, 15).Select(i => Obj("Slot" + i, area.transform).transform).ToArray();
+				panel.cateText = new TextMeshProUGUI[0];
+				panel.frameObj = Obj("Selected", area.transform);
+			});
+		});
+		Prefab("Room_Furnishings/vase", go => go.AddComponent<SkinnedMeshRenderer>());
+		AppClient.AddPlayerItem(130001);
+		AppClient.AddPlayerItem(130002);
+		var room = ZoomIntoRoom(101);
+
+		Click(scene.footerRoot.Find("UIFooter/MakeoverButton").GetComponent<Button>());
+		Assert.True(Host.RunUntil(() => scene.IsActiveHelp));
+		Click(UnityEngine.Object.FindObjectOfType<UI.TutorialPopup>().closeButton);
+		Assert.True(Host.RunUntil(() => !scene.IsActiveHelp));
+		var list = UnityEngine.Object.FindObjectOfType<FurnitureChange>();
+		ItemIcon Icon(int id) => UnityEngine.Object.FindObjectsOfType<ItemIcon>().FirstOrDefault(i => i.Id == id);
+		// The specials' series is on the last page.
+		while (Icon(130001) == null)
+		{
+			Assert.True(list.arrowButton[1].gameObject.activeSelf);
+			list.arrowButton[1].onLongPress.Invoke();
+			// The row settles on the page before a press counts as a tap.
+			Host.RunUntil(() => false, 1f);
+		}
+
+		// Each special item tapped takes the room's special place, and the panel tells of it, also while it is open.
+		foreach (var (id, desc) in new[] { (130001, "A prize."), (130002, "Holds flowers.") })
+		{
+			Icon(id).OnPointerClick(new PointerEventData());
+			Assert.True(Host.RunUntil(() => room.furnitureList.Exists(f => f.id == id) && scene.uiHeader.itemName.text.Length > 0));
+			Assert.True(list.detailObj.activeSelf);
+			Assert.Equal(desc, list.descText.text);
+			Assert.Equal(ResourceManager.ItemDatabase.GetInfo(id).Name, scene.uiHeader.itemName.text);
+			scene.uiHeader.itemName.text = string.Empty;
+		}
+		Assert.DoesNotContain(room.furnitureList, f => f.id == 130001);
 	}
 
 	static void RegisterPurchaseWindow()

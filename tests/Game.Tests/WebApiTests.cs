@@ -63,7 +63,7 @@ public class WebApiTests
 		Assert.True(db.SetupItems(master));
 		Assert.True(db.SetupTicket(master));
 
-		Assert.Equal(6, db.GetCount());
+		Assert.Equal(7, db.GetCount());
 		Assert.Equal(34u, db.GetPlace(110001));
 		Assert.Equal(new[] { 300, 30, 3 }, db.GetInfo(110001).Price);
 		Assert.Equal(ItemCategory.FloorL, db.GetCategory(120001));

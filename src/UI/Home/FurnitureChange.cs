@@ -430,13 +430,13 @@ namespace UI.Home
 				// The side label's parent stays hidden when the item has no side text.
 				side.transform.parent.gameObject.SetActive(side.text.Length > 0);
 				if(info.IsSpecial) {
-					// Description and thumbnail are set only when the panel is opened, not while
-					// it is already shown.
+					// Description and thumbnail follow each special item, also while the panel is
+					// already shown.
 					if(!detailObj.activeSelf) {
 						detailObj.SetActive(true);
-						descText.text = info.Desc;
-						StartCoroutine(changeThumbnail(id));
 					}
+					descText.text = info.Desc;
+					StartCoroutine(changeThumbnail(id));
 				}
 				else {
 					if(detailObj.activeSelf) {
