@@ -64,16 +64,15 @@ namespace UI.Home
 			{
 				chrSelect = _chrSelect;
 			}
-			// The old icon is destroyed only when the id changes; a repeated Setup with the same
-			// id still creates a new icon.
+			// The old icon is destroyed on every Setup, as a new one is always created below.
 			if (Id != unitId)                                   //設定データと違う
 			{
 				Id = unitId;
-				if (chrIcon != null)
-				{
-					Destroy(chrIcon.gameObject);                //iconプレハブを消す
-					chrIcon = null;
-				}
+			}
+			if (chrIcon != null)
+			{
+				Destroy(chrIcon.gameObject);                    //iconプレハブを消す
+				chrIcon = null;
 			}
 			// The same pattern is used here to wait for iconRoot.
 			yield return new WaitUntil(() => iconRoot != null);
